@@ -21,7 +21,7 @@ namespace foruminaspnet
 			   msg = String.Format(msg_link_pattern, CF.PM_getMessageQueueNumber().ToString(),CF.PM_getMsgIdInLine(),CF.PM_getMsgSendIdInLine());
 			}
 			else if (CF.Get_plan9id()!="") {
-			   msg = "<a href='logout.aspx'>Log out</a> | <a href=settings.aspx target=message>My Settings</a>";
+			   msg = "<a href='logout.aspx'>Log out</a> | <a href=Misc.aspx target=message>My Settings</a>";
 			   if (CF.IsPlan9Admin()) {
 				   msg += " | <a href='Admin.aspx' target='message'>Admin</a>";
 			   }

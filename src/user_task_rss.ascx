@@ -1,0 +1,1 @@
+<%@ Control Language="c#" Inherits="foruminaspnet.uc_task_rss" AutoEventWireup="false" %>
