@@ -1162,14 +1162,16 @@ public string strProtected = " protected = 'no' ";
         {
 	        try
 	        {
+            string plan9id = Get_plan9id();
+            string strName = Get_strName();
             sql = "INSERT INTO FORUM (strSubject,strMessage,plan9id,strName,viewed,protected,strDate,parentId,hasChild,intLevel,type) VALUES(?,?,?,?,0,?,'" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,0,0,?)";
                         
             System.Web.HttpContext.Current.Trace.Write("SQL", sql);
             cmd = new OleDbCommand(sql, objConn);
             cmd.Parameters.AddWithValue("?", subject ?? "");
             cmd.Parameters.AddWithValue("?", text ?? "");
-            cmd.Parameters.AddWithValue("?", Get_plan9id());
-            cmd.Parameters.AddWithValue("?", Get_strName());
+            cmd.Parameters.AddWithValue("?", plan9id);
+            cmd.Parameters.AddWithValue("?", strName);
             cmd.Parameters.AddWithValue("?", protect ?? "");
             cmd.Parameters.AddWithValue("?", type ?? "");
             objConn.Open();
@@ -1382,6 +1384,8 @@ public string strProtected = " protected = 'no' ";
         if (this.Get_plan9id() != "" && parentId.Length > 0 && pw.Length > 0)
         {
             
+        string plan9id = Get_plan9id();
+        string strName = Get_strName();
         string parentProt = "yes";
         int levelOffset = 0;
        
@@ -1394,8 +1398,8 @@ public string strProtected = " protected = 'no' ";
         cmd = new OleDbCommand(sql, objConn);
         cmd.Parameters.AddWithValue("?", subject ?? "");
         cmd.Parameters.AddWithValue("?", text ?? "");
-        cmd.Parameters.AddWithValue("?", Get_plan9id());
-        cmd.Parameters.AddWithValue("?", Get_strName());
+        cmd.Parameters.AddWithValue("?", plan9id);
+        cmd.Parameters.AddWithValue("?", strName);
         cmd.Parameters.AddWithValue("?", parentProt ?? "");
         cmd.Parameters.AddWithValue("?", parentId);
         cmd.Parameters.AddWithValue("?", pw);
@@ -1562,7 +1566,7 @@ public string strProtected = " protected = 'no' ";
                 }
                 s = s + "<span ><b>POLL</b></span>&nbsp;&nbsp;" + f;
                 s += "<img src=images/transparent.gif width=100 height=3 border=0><BR>";
-		            s = s + "<br><b>" + dr2.GetString(k) + "</b><br><img src=images/transparent.gif width=100 height=4><br><table width='280' cellpadding=0 cellspacing=0 border=0><tr><td valign=top><table border=0 cellpadding=2 cellspacing=1>";
+		            s = s + "<br><b>" + dr2.GetString(2) + "</b><br><img src=images/transparent.gif width=100 height=4><br><table width='280' cellpadding=0 cellspacing=0 border=0><tr><td valign=top><table border=0 cellpadding=2 cellspacing=1>";
                 for (int j = 0; j <= m - 1; j++)
                 {
                     System.Web.HttpContext.Current.Trace.Write("i: ", j.ToString());

@@ -111,7 +111,7 @@ namespace foruminaspnet
 		{
 			ScriptOutput.Text="<script Language=\"javascript\">"
 				+"\n"
-				+"parent.frames[2].window.document.location=\"thread.aspx?cache=off\";"
+				+"parent.frames[2].window.document.location=\"Thread.aspx?cache=off\";"
 				+"\n"
 				+"</script>";
 		}

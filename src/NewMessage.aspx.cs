@@ -185,7 +185,7 @@ namespace foruminaspnet
 				{
 					Functions.message_delete_forum_post(Id.Text);
 
-					Response.Redirect("misc.aspx?action=refresh");
+					Response.Redirect("Misc.aspx?action=refresh");
 				}
 			}
 

@@ -1,0 +1,103 @@
+namespace foruminaspnet
+{
+	using System;
+	using System.Data;
+	using System.Web;
+	using System.Web.UI.WebControls;
+	using System.Web.UI.HtmlControls;
+	using System.Configuration;
+	using System.Data.OleDb;
+
+	public class Thread : System.Web.UI.Page
+	{
+		private OleDbConnection objConn = new OleDbConnection(ConfigurationSettings.AppSettings["strConn"]);
+		private string sql;
+
+		protected CommonFunctions Common = new CommonFunctions();
+		protected System.Web.UI.WebControls.Literal Literal1;
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			Literal1.Text = GetThreads();
+			this.DataBind();
+		}
+
+		public string GetThreads()
+		{
+			// newest posts the member may see; an admin's lock action (Session["prot"]) replaces his level
+			string s = "";
+			string plan9id = Common.Get_plan9id();
+			string prot = Session["prot"] != null ? Session["prot"].ToString() : Common.strProtected;
+
+			if (Common.ViewMode == "BB")
+			{
+				sql = "SELECT TOP " + Common.posts_BB() + " id,protected,strEditDate,intLevel FROM forum WHERE parentId = 0 AND " + prot + " ORDER BY type DESC, id DESC";
+			}
+			else if (Common.ViewMode == "thread")
+			{
+				sql = "SELECT TOP " + Common.posts_thread() + " id,protected,strEditDate,intLevel FROM forum WHERE parentId = 0 AND " + prot + " ORDER BY type DESC, id DESC";
+			}
+			else
+			{
+				sql = "SELECT TOP " + Common.posts_date() + " id,protected,strEditDate,intLevel FROM forum WHERE " + prot + " ORDER BY id DESC";
+			}
+
+			foreach (DataRow row in GetRows(sql).Rows)
+			{
+				s += LinePrinter(row, plan9id);
+				if (Common.ViewMode == "thread")
+				{
+					sql = "SELECT id,protected,strEditDate,intLevel FROM forum WHERE parentId = " + row["id"] + " AND " + prot + " ORDER BY id";
+					foreach (DataRow reply in GetRows(sql).Rows)
+					{
+						s += LinePrinter(reply, plan9id);
+					}
+				}
+			}
+			return s;
+		}
+
+		private DataTable GetRows(string sql)
+		{
+			DataSet ds = new DataSet();
+			OleDbDataAdapter da = new OleDbDataAdapter(sql, objConn);
+			da.Fill(ds);
+			return ds.Tables[0];
+		}
+
+		private string LinePrinter(DataRow row, string plan9id)
+		{
+			// the key Message.aspx stores for a visited post: id_replycount_editstamp
+			string id = row["id"].ToString();
+			string edit = row["strEditDate"].ToString();
+			string key = id + "_" + (Common.ViewMode == "BB" ? Common.PostsPerParent(id) : "") + "_" + (edit.Length > 3 ? edit.Substring(edit.Length - 4, 4) : "");
+			string indent = "";
+			for (int i = 0; Common.ViewMode == "thread" && i < int.Parse("0" + row["intLevel"]); i++)
+			{
+				indent += "&nbsp;&nbsp;&nbsp;";
+			}
+			return indent + Common.lockimage(row["protected"].ToString()) + Common.LinkPrinter(int.Parse(id), Common.forum_user_visitedPost_css(key, plan9id)) + "<br>\n";
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.Load += new System.EventHandler(this.Page_Load);
+
+		}
+		#endregion
+	}
+}
