@@ -107,8 +107,9 @@ public class AccountTests(Site site)
 
         b.Submit("login.aspx", F("txtName", "j7member", "passord", "newpass1", "passord_temp", temp), "btnLogIn");
         Assert.Equal("/default.aspx", b.Location);
-        new Browser(site).Submit("login.aspx", F("txtName", "j7member", "passord", "newpass1"), "btnLogIn");
-        Assert.Equal("/default.aspx", b.Location);
+        var again = new Browser(site);
+        again.Submit("login.aspx", F("txtName", "j7member", "passord", "newpass1"), "btnLogIn");
+        Assert.Equal("/default.aspx", again.Location);
 
         Assert.StartsWith("E-mail was not found in database.", new Browser(site).Submit("login.aspx", F("txtEmail", "nobody@example.com"), "Button2"));
         Assert.StartsWith("E-mail address required.", new Browser(site).Submit("login.aspx", F("txtEmail", "a@b"), "Button2"));
