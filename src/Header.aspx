@@ -1,7 +1,6 @@
 <%@ Page language="c#" Inherits="foruminaspnet.Header" AutoEventWireup="false" %>
 <html>
 <head>
-<base target="_top">
 <script>
 function readMsg(msgId, msgSendId) {
 	parent.frames["message"].location.href = "chat_frameset.aspx?msgId=" + msgId + "&msgSendId=" + msgSendId;
