@@ -77,6 +77,9 @@ public class ForumTests(Site site)
         Assert.Contains($"newMessage.aspx?action=quot&Id={id}&parentId=0", page);
         b.Get("message.aspx?id=" + id);
         Assert.Equal("2", site.Sql($"SELECT viewed FROM forum WHERE id = {id}"));
+        b.Reply("reply", id, "0", "J10 answer");
+        b.Get("Misc.aspx?action=BB");
+        Assert.Contains("J10 answer", b.Get("message.aspx?id=" + id));
 
         var guest = new Browser(site);
         guest.Get("message.aspx?id=" + id);
