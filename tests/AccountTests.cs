@@ -72,9 +72,9 @@ public class AccountTests(Site site)
         Assert.StartsWith("Password must be 6 characters at least", Try("j5short", "abc", "abc", "a@example.com"));
         Assert.Contains("Passwords differ.", Try("j5differ", "secret1", "secret2", "a@example.com"));
         Assert.Contains("Invalid e-mail.", Try("j5mail", "secret1", "secret1", "not-an-address"));
-        Assert.StartsWith("Not valid chars in <b>j5#x</b>", Try("j5#x", "secret1", "secret1", "a@example.com"));
+        Assert.StartsWith("Not valid chars in <b>j5\\x</b>", Try("j5\\x", "secret1", "secret1", "a@example.com"));
         Try("j5unticked", "secret1", "secret1", "a@example.com", agree: false);
-        Assert.Equal("0", site.Sql("SELECT count(*) FROM forum_user WHERE strName IN ('j5short','j5differ','j5mail','j5#x','j5unticked')"));
+        Assert.Equal("0", site.Sql("SELECT count(*) FROM forum_user WHERE strName IN ('j5short','j5differ','j5mail','j5\\x','j5unticked')"));
     }
 
     [Fact]
