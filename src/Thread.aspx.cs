@@ -29,18 +29,19 @@ namespace foruminaspnet
 			string plan9id = Common.Get_plan9id();
 			string prot = Session["prot"] != null ? Session["prot"].ToString() : Common.strProtected;
 
+			// BB and thread list the thread starters, sticky ones first; dateView every post
+			int max = Common.posts_thread();
+			string where = "parentId = 0 AND " + prot + " ORDER BY type DESC, id DESC";
 			if (Common.ViewMode == "BB")
 			{
-				sql = "SELECT TOP " + Common.posts_BB() + " id,protected,strEditDate,intLevel FROM forum WHERE parentId = 0 AND " + prot + " ORDER BY type DESC, id DESC";
+				max = Common.posts_BB();
 			}
-			else if (Common.ViewMode == "thread")
+			else if (Common.ViewMode != "thread")
 			{
-				sql = "SELECT TOP " + Common.posts_thread() + " id,protected,strEditDate,intLevel FROM forum WHERE parentId = 0 AND " + prot + " ORDER BY type DESC, id DESC";
+				max = Common.posts_date();
+				where = prot + " ORDER BY id DESC";
 			}
-			else
-			{
-				sql = "SELECT TOP " + Common.posts_date() + " id,protected,strEditDate,intLevel FROM forum WHERE " + prot + " ORDER BY id DESC";
-			}
+			sql = "SELECT TOP " + max + " id,protected,strEditDate,intLevel FROM forum WHERE " + where;
 
 			foreach (DataRow row in GetRows(sql).Rows)
 			{

@@ -32,7 +32,8 @@ namespace System.Data.OleDb
 			string[] names = new string[reader.FieldCount];
 			for (int i = 0; i < names.Length; i++)
 			{
-				names[i] = reader.GetName(i) == "" ? "Column" + (i + 1) : reader.GetName(i);
+				string name = reader.GetName(i);
+				names[i] = name == "" ? "Column" + (i + 1) : name;
 				if (!table.Columns.Contains(names[i]))
 				{
 					table.Columns.Add(names[i]);
