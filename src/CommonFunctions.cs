@@ -945,14 +945,13 @@ public string strProtected = " protected = 'no' ";
     public string fixa_insert(string t)
     {
 
-        // textfix SQL-säkerhet
+        // textfix HTML-säkerhet
         if (t != null) {
             if (t.ToLower().IndexOf("<script") > -1)
             {
                 t = "no script tag allowed";
             }
             
-            t = t.Replace("'", "''");
             t = t.Replace("<", "&lt;");
             t = t.Replace(">", "&gt;");
             t = t.Replace("    ", "\t");
@@ -1771,7 +1770,7 @@ public string strProtected = " protected = 'no' ";
         if (dr.Read())
         {
      
-            if ((!dr.IsDBNull(0)) && (dr.GetString(0).IndexOf(post_id+",") > -1))  //  ",100" so we don't match 110 for post 1110, ...fast om man har posat några fler gånger sen sista visningen hamnar 1000 överst men skit samma)
+            if ((!dr.IsDBNull(0)) && (("," + dr.GetString(0)).IndexOf("," + post_id + ",") > -1))  //  ",100" so we don't match 110 for post 1110, ...fast om man har posat några fler gånger sen sista visningen hamnar 1000 överst men skit samma)
             {
                 s = "visited_post";
             }

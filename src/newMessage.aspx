@@ -13,7 +13,7 @@ Subject: <asp:TextBox id="strSubject" runat="server" />
 <asp:DropDownList id="ddl" runat="server"><asp:ListItem Value="[img]">[img]</asp:ListItem></asp:DropDownList>
 URL: <asp:TextBox id="url_img" runat="server" />
 <asp:Button id="Button3" Text="insert" CausesValidation="false" runat="server" /><br>
-<asp:PlaceHolder id="Placeholder3" Visible="false" runat="server">Protection: <asp:RadioButton id="no" GroupName="prot" Text="no" Checked="true" runat="server" /></asp:PlaceHolder>
+<asp:PlaceHolder id="Placeholder3" Visible="false" runat="server">Protection: <asp:RadioButton id="no" GroupName="prot" Text="no" runat="server" /></asp:PlaceHolder>
 <asp:PlaceHolder id="Placeholder2" Visible="false" runat="server"><asp:RadioButton id="half" GroupName="prot" Text="half" runat="server" /></asp:PlaceHolder>
 <asp:PlaceHolder id="Placeholder1" Visible="false" runat="server"><asp:RadioButton id="yes" GroupName="prot" Text="yes" runat="server" /></asp:PlaceHolder>
 <asp:PlaceHolder id="Placeholder4" Visible="false" runat="server"><br>Sticky: <asp:RadioButton id="TypeOneBox" GroupName="type" Text="yes" runat="server" /><asp:RadioButton id="TypeZeroBox" GroupName="type" Text="no" Checked="true" runat="server" /></asp:PlaceHolder>

@@ -94,6 +94,18 @@ public class AccountTests(Site site)
     }
 
     [Fact]
+    public void J6_AMemberNamedWithAnApostropheRegistersAndLogsIn()
+    {
+        var b = new Browser(site);
+        b.Submit("register.aspx", F("strName", "O'Brien", "password", "secret1", "password2", "secret1", "strEmail", "obrien@example.com", "villkor", "on"), "btnSubmit");
+        Assert.Equal("/default.aspx", b.Location);
+        b = new Browser(site);
+        b.Submit("login.aspx", F("txtName", "O'Brien", "passord", "secret1"), "btnLogIn");
+        Assert.Equal("/default.aspx", b.Location);
+        Assert.Equal("O'Brien", site.Sql("SELECT strName FROM forum_user WHERE strName LIKE 'O%Brien'"));
+    }
+
+    [Fact]
     public void J7_ForgottenPasswordIsMailedAndReplacedAtLogin()
     {
         site.Member("j7member");

@@ -65,6 +65,20 @@ public class ForumTests(Site site)
     }
 
     [Fact]
+    public void J9_ReadingAPostLeavesAPostWhoseIdEndsItsIdUnread()
+    {
+        var b = site.Member("j9suffix");
+        string id = b.NewThread("J9 short id", "text");
+        string other = b.NewThread("J9 long id", "text");
+        site.Sql($"UPDATE forum SET id = 9{id} WHERE id = {other}");
+        b.Get("Misc.aspx?action=dateView");
+        b.Get($"message.aspx?id=9{id}");
+        string page = b.Get("Thread.aspx");
+        Assert.Contains($"id=9{id}' target='message' class='visited_post'", page);
+        Assert.Contains($"id={id}' target='message' class=''", page);
+    }
+
+    [Fact]
     public void J10_ReadShowsThePostCountsTheViewAndSendsGuestsToLogin()
     {
         var b = site.Member("j10member");
@@ -162,6 +176,17 @@ public class ForumTests(Site site)
         b.Post(path, page, F("strSubject", "J13 edited", "strMessage", "after"), "Button1");
         Assert.Contains("* Post was edited: " + DateTime.Now.ToString("yyyy-MM-dd"), b.Get("message.aspx?id=" + id));
         Assert.Equal("J13 edited|after", site.Sql($"SELECT strSubject, strMessage FROM forum WHERE id = {id}"));
+    }
+
+    [Fact]
+    public void J13_EditKeepsTheProtectionAndTypedTextAsTyped()
+    {
+        var admin = site.Member("j13admin", admin: true);
+        string id = admin.NewThread("J13 half", "text", protect: "half");
+        string reply = admin.Reply("reply", id, "0", "answer");
+        string path = $"newMessage.aspx?action=edit&Id={reply}&parentId={id}";
+        admin.Post(path, admin.Get(path), F("strSubject", "Kalle's <i>båt</i>", "strMessage", "<b>fet</b> och 1 < 2"), "Button1");
+        Assert.Equal("half|Kalle's &lt;i&gt;båt&lt;/i&gt;|&lt;b&gt;fet&lt;/b&gt; och 1 &lt; 2", site.Sql($"SELECT protected, strSubject, strMessage FROM forum WHERE id = {reply}"));
     }
 
     [Fact]
