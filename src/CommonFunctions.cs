@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Configuration;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml;
 
@@ -475,7 +476,7 @@ public string strProtected = " protected = 'no' ";
 
                 if (latestTitlePreUpdate != title)
                 {
-                    insertFooterMessage("Nyhet hämtades:<b> <a href=" + link + " target=_blank >&raquo;&nbsp;" + title + " </a></b>");
+                    insertFooterMessage("Nyhet hämtades:<b> <a href=\"" + fixa_url(link) + "\" target=_blank >&raquo;&nbsp;" + HttpUtility.HtmlEncode(title) + " </a></b>");
                 }
         }
         catch(Exception ex)
@@ -498,7 +499,7 @@ public string strProtected = " protected = 'no' ";
     public void insertFooterMessage(string msg)
     {
         DateTime date = System.DateTime.Now;
-        sql = "UPDATE misc SET val = ?, change_date = '" + date.ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE param = 'footer_message'";
+        sql = "UPDATE misc SET value = ?, change_date = '" + date.ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE param = 'footer_message'";
         cmd = new OleDbCommand(sql, objConn);
         cmd.Parameters.AddWithValue("?", msg ?? "");
         objConn.Open(); cmd.ExecuteNonQuery(); objConn.Close();
@@ -688,7 +689,11 @@ public string strProtected = " protected = 'no' ";
         {
             System.Net.WebClient  cl = new System.Net.WebClient();
             byte[] buf = cl.DownloadData(url);
-            s = System.Text.Encoding.UTF7.GetString(buf);
+            // the feed's own encoding: its byte order mark or XML declaration, else UTF-8
+            System.Xml.XmlTextReader xr = new System.Xml.XmlTextReader(new System.IO.MemoryStream(buf));
+            xr.DtdProcessing = DtdProcessing.Ignore;
+            xr.Read();
+            s = new System.IO.StreamReader(new System.IO.MemoryStream(buf), xr.Encoding, true).ReadToEnd();
         }
         catch (Exception ex)
         {
@@ -799,10 +804,10 @@ public string strProtected = " protected = 'no' ";
         while (dr.Read())
         {
             s += "<table cellpadding=4 cellspacing=0 width='450'>";
-            s += "<tr><td><b>" + dr.GetString(0) + "</b>";
-            s += " <a href=" + dr.GetString(1) + " target=_blank>»»";
+            s += "<tr><td><b>" + HttpUtility.HtmlEncode(dr.GetString(0)) + "</b>";
+            s += " <a href=\"" + fixa_url(dr.GetString(1)) + "\" target=_blank>»»";
             s += "</a></td></tr>";
-            s += "<tr><td class=bg_light valign=top>" + dr.GetString(2) + "</td></tr>";
+            s += "<tr><td class=bg_light valign=top>" + HttpUtility.HtmlEncode(dr.GetString(2)) + "</td></tr>";
             s += "</table><br>";
         }
 
@@ -982,6 +987,17 @@ public string strProtected = " protected = 'no' ";
             t = t.Replace("\t", "    ");
         }
         return t;
+    }
+
+    public static string fixa_url(string url)
+    {
+        // href/src-säkerhet: bara http, https, ftp, mailto eller en relativ adress
+        Match m = Regex.Match(Regex.Replace(url, @"[\x00-\x20]", ""), "^([^/?#]*?):");
+        if (m.Success && !Regex.IsMatch(m.Groups[1].Value, "^(https?|ftp|mailto)$", RegexOptions.IgnoreCase))
+        {
+            url = "#";
+        }
+        return HttpUtility.HtmlAttributeEncode(url);
     }
 
     public string Resolve(string hostString)
@@ -1175,13 +1191,11 @@ public string strProtected = " protected = 'no' ";
             cmd.Parameters.AddWithValue("?", type ?? "");
             objConn.Open();
             cmd.ExecuteNonQuery();
-            objConn.Close();
 
             // Get ID
-            sql = "SELECT TOP 1 id FROM Forum ORDER BY id DESC"; 
+            sql = "SELECT @@IDENTITY as id"; 
             System.Web.HttpContext.Current.Trace.Write("SQL", sql);
             cmd = new OleDbCommand(sql, objConn);
-            objConn.Open();
             dr = cmd.ExecuteReader();
             if (dr.Read())
             {
@@ -1241,13 +1255,11 @@ public string strProtected = " protected = 'no' ";
             cmd.Parameters.AddWithValue("?", a10 ?? "");
             objConn.Open();
             cmd.ExecuteNonQuery();
-            objConn.Close();
 
             // Get ID
-            sql = "SELECT TOP 1 id FROM poll ORDER BY id DESC";
+            sql = "SELECT @@IDENTITY as id";
             System.Web.HttpContext.Current.Trace.Write("SQL", sql);
             cmd = new OleDbCommand(sql, objConn);
-            objConn.Open();
             dr = cmd.ExecuteReader();
             if (dr.Read()) { s = dr.GetValue(0).ToString(); }
             objConn.Close();
@@ -1404,13 +1416,11 @@ public string strProtected = " protected = 'no' ";
         cmd.Parameters.AddWithValue("?", pw);
         objConn.Open();
         cmd.ExecuteNonQuery();
-        objConn.Close();
 
         // Get ID
         sql = "SELECT @@IDENTITY as id";
         System.Web.HttpContext.Current.Trace.Write("SQL", sql);
         cmd = new OleDbCommand(sql, objConn);
-        objConn.Open();
         dr = cmd.ExecuteReader();
         if (dr.Read())
         {
@@ -1633,7 +1643,7 @@ public string strProtected = " protected = 'no' ";
         }
 
         objConn.Close();
-        if (s.IndexOf(strName) < 1)
+        if ((s + " ").IndexOf(" " + strName + " ") < 0)
         {
             b = false;
         }

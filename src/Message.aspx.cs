@@ -67,7 +67,7 @@ namespace foruminaspnet
 			}else
 				if (Request.QueryString["searchQuery"]!=null)
 			{
-				if (Request.QueryString["searchQuery"]!="")
+				if (Request.QueryString["searchQuery"]!="" || (Request.QueryString["name"]+"")!="")
 				{
 					load_seachQuery(Request.QueryString["searchQuery"].ToString(), Request.QueryString["name"]);
 					this.DataBind();
@@ -258,6 +258,7 @@ namespace foruminaspnet
 				myDataRow["edit_link"] = "";
 				myDataRow["delete_link"] = "";
 				myDataRow["strEditDate"] = "";
+				EditedStamp = "";
 
 				if (Common.Get_plan9id() == Reader.GetValue(6).ToString())
 				{
@@ -292,7 +293,7 @@ namespace foruminaspnet
 			Repeater1.DataSource = Results;
 			Reader.Close();
 
-			try
+			if (!IsPostBack) try
 			{
 				cmd = new OleDbCommand(sqlUpd, objConn);
 
@@ -336,8 +337,8 @@ namespace foruminaspnet
 				PollOptions.RepeatLayout = RepeatLayout.Table;
 				PollOptions.AutoPostBack = true;
 
-				//Take each value for option and add it to the ButtonList.
-				for (int i = 0;i<=c_list_length-1;i++)
+				//Take each value for option and add it to the ButtonList; on a postback the view state holds them.
+				if (!IsPostBack) for (int i = 0;i<=c_list_length-1;i++)
 				{
 					Context.Trace.Write("i: ", i.ToString());
 					if (!myReader.IsDBNull(c_start_at+i))
@@ -520,9 +521,10 @@ namespace foruminaspnet
 				{
 					m = s.ToLower().IndexOf(searchwordsArr[i].ToLower());
 					if (m < 0) continue;
-					s = s.Insert(m , c);
-					s = s.Insert(m + searchwordsArr[i].Length + c.Length, "</b></u>");
+					s = s.Insert(m , "\u0001");
+					s = s.Insert(m + searchwordsArr[i].Length + 1, "\u0002");
 				}
+				s = s.Replace("\u0001", c).Replace("\u0002", "</b></u>");
 			}
 			
 			return s;

@@ -317,7 +317,7 @@ namespace foruminaspnet
 			}
 
 			//Update message
-			if(Id.Text.Length > 0 && action.Text == "edit")
+			if(Id.Text.Length > 0 && action.Text == "edit" && Functions.message_IsValidForCurrentUserToUpdate(Id.Text))
 			{
 				string type = "no";
 				string isPlan9Admin = "0";

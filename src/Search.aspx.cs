@@ -74,7 +74,7 @@ namespace foruminaspnet
 		{
 			if (Page.IsValid)
 			{
-				Response.Redirect("redirector.aspx?sec=1&page=message&searchQuery=" + strSubject.Text + "&name=" + strName.Text + "&msg=Searching...");
+				Response.Redirect("redirector.aspx?sec=1&page=message&searchQuery=" + Server.UrlEncode(strSubject.Text) + "&name=" + Server.UrlEncode(strName.Text) + "&msg=Searching...");
 			}
 		}
 	}

@@ -76,6 +76,7 @@ namespace foruminaspnet
             objConn.Open();
             DataSet ds = new DataSet();
             adapter.Fill(ds);
+            objConn.Close();
             string bild = ds.Tables[0].Rows[0]["foto_namn"].ToString();
 
             // display Picture
@@ -85,7 +86,6 @@ namespace foruminaspnet
                 delButton = "block";
             }
 
-            objConn.Close();
             return ds;
         }
 

@@ -67,6 +67,7 @@ namespace foruminaspnet
             objConn.Open();
             DataSet ds = new DataSet();
             adapter.Fill(ds);
+            objConn.Close();
             string bild = ds.Tables[0].Rows[0]["foto_namn"].ToString();
 
             // display Picture
@@ -75,7 +76,6 @@ namespace foruminaspnet
                 foto = "<img src=\"" + CommonFunctions.FilesRelativeUrl + bild + "\" border=1 style='border-color:#000' vspace=2><br>";
             }
 
-            objConn.Close();
             return ds;
         }
 

@@ -63,7 +63,7 @@ namespace foruminaspnet
 		    DateTime olddate = DateTime.Parse(DateTime.Now.ToShortDateString(),ci);
 		    while (dr.Read()) {
 		        desc = "<b>"+dr.GetString(1)+"</b>: ";
-		        txt = dr.GetString(2);
+		        txt = dr.GetValue(2).ToString();
 			    if (txt.StartsWith("/me ")) {
 			        desc = dr.GetString(1);
 			        txt = txt.Replace("/me ","");

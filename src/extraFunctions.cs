@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Web;
 using System.Web.Caching;
 using System.Collections;
+using System.Text.RegularExpressions;
 
 namespace foruminaspnet 
 {
@@ -67,8 +68,7 @@ namespace foruminaspnet
 			// URL
 			if ((strK.IndexOf("[url]")) >= 0 && (strK.IndexOf("[/url]")) > 10)
 			{
-				strK = strK.Replace("[url]", "<a href=");
-				strK = strK.Replace("[/url]", " target=_blank><b>» L&auml;nk</b></a>");
+				strK = Regex.Replace(strK, @"\[url\](.*?)\[/url\]", m => "<a href=\"" + CommonFunctions.fixa_url(m.Groups[1].Value) + "\" target=_blank><b>» L&auml;nk</b></a>", RegexOptions.Singleline);
 			}
 			// HR
 			if ((strK.IndexOf("[hr]")) > -1)
@@ -94,14 +94,19 @@ namespace foruminaspnet
 					imageurl = strK.Substring(start, (end - start));
 					string height = "";
 					string analyse = "";
-					WebClient URLcheck;
+					HttpWebRequest URLcheck;
+					WebResponse resp;
 					Stream strm;
 					Image mBitmap;
 					try
 					{
-						URLcheck = new WebClient();
-						strm = URLcheck.OpenRead(imageurl);
-						mBitmap = System.Drawing.Image.FromStream(strm);
+						// only pictures on public http addresses are looked at, and no redirect is followed
+						URLcheck = WebRequest.Create(imageurl) as HttpWebRequest;
+						URLcheck.AllowAutoRedirect = false;
+						if (isPublicHost(URLcheck.RequestUri.DnsSafeHost))
+						using (resp = URLcheck.GetResponse())
+						using (strm = resp.GetResponseStream())
+						using (mBitmap = System.Drawing.Image.FromStream(strm))
 						if (mBitmap.Height > 100)
 						{
 							height = " height=100 ";
@@ -114,7 +119,7 @@ namespace foruminaspnet
 
 					strK = strK.Remove((start - 5), ((end + 6) - (start - 5)));
 					
-					strK = strK.Insert((start - 5),"<a href=\"" + imageurl + "\" target=_blank title=\"Klicka på bilden så öppnas den i nytt fönster i originalstorlek. " + analyse + "\"><img src=" + imageurl + " align=absmiddle " + height + " hspace=0 vspace=8 border=0 /></a>");
+					strK = strK.Insert((start - 5),"<a href=\"" + CommonFunctions.fixa_url(imageurl) + "\" target=_blank title=\"Klicka på bilden så öppnas den i nytt fönster i originalstorlek. " + analyse + "\"><img src=\"" + CommonFunctions.fixa_url(imageurl) + "\" align=absmiddle " + height + " hspace=0 vspace=8 border=0 /></a>");
 					replaced = true;
 				}
 			}
@@ -122,6 +127,18 @@ namespace foruminaspnet
 				strK = replaceIMGTags(strK);
 
 			return strK.ToString();
+		}
+		private bool isPublicHost(string host)
+		{
+			foreach (IPAddress ip in Dns.GetHostAddresses(host))
+			{
+				byte[] b = (ip.IsIPv4MappedToIPv6 ? ip.MapToIPv4() : ip).GetAddressBytes();
+				if (IPAddress.IsLoopback(ip) || ip.IsIPv6LinkLocal || ip.IsIPv6SiteLocal || (b.Length == 16 && (b[0] & 0xfe) == 0xfc) || (b.Length == 4 && (b[0] == 0 || b[0] == 10 || b[0] == 127 || (b[0] == 169 && b[1] == 254) || (b[0] == 172 && b[1] >= 16 && b[1] < 32) || (b[0] == 192 && b[1] == 168))))
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 		public string replaceSmileys_new(string strK)
 		{

@@ -115,6 +115,8 @@ using System;
 		        login = true;
 		    }
 		    else {
+				dr.Close();
+				objConn.Close();
 				Response.Write("Invalid login.");
 				Response.End();
 		    }
@@ -125,6 +127,7 @@ using System;
 				    HttpCookie c_strHash = new HttpCookie("strHash");
 				    HttpCookie c_plan9id = new HttpCookie("plan9id");
 				    c_strHash.Value = strHash;
+				    c_strHash.HttpOnly = true;
 				    if (logauto.Checked) {
 				        c_strHash.Expires = DateTime.Now.AddDays(185);
 				    }

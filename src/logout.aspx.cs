@@ -17,12 +17,12 @@ namespace foruminaspnet
 		private void Page_Load(object sender, System.EventArgs e) {
 
 		    try {
-			    HttpCookie cID = Request.Cookies["plan9id"];
+			    HttpCookie cID = new HttpCookie("plan9id");
 			    cID.Value = "";
 			    cID.Expires = DateTime.Now.AddDays(-100);
 			    Response.Cookies.Add(cID);
 			    
-			    cID = Request.Cookies["strHash"];
+			    cID = new HttpCookie("strHash");
 			    cID.Value = "";
 			    cID.Expires = DateTime.Now.AddDays(-100);
 			    Response.Cookies.Add(cID);

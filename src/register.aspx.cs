@@ -70,7 +70,7 @@ namespace foruminaspnet
 		string emailHide = "";
 		string id = "";
 
-		if(this.Page.IsValid && villkor.Checked)
+		if(this.Page.IsValid)
 		{
 			if(CommonFunctions.Get_plan9id_from_strName(strName.Text) != 0)
 			{
@@ -145,6 +145,7 @@ namespace foruminaspnet
 				System.Web.HttpCookie hash = new System.Web.HttpCookie("strHash"); 
 				System.Web.HttpCookie plan9id = new System.Web.HttpCookie("plan9id"); 
 				hash.Value = strHash2;
+				hash.HttpOnly = true;
 				hash.Expires = System.DateTime.Now.AddDays(720);	
 				plan9id.Value = id;
 				plan9id.Expires = System.DateTime.Now.AddDays(720);

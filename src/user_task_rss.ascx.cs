@@ -65,6 +65,16 @@ namespace foruminaspnet
                 if (dr.Read()) { old_rss = dr.GetString(0); }
                 objConn.Close();
 
+                //läs in url och konvertera funkytecken
+                CommonFunctions CF = new CommonFunctions();
+
+                //trimma XML Document
+                XmlDocument doc = new XmlDocument();
+                StringBuilder xml = new StringBuilder(CF.GetHttpFile(CommonFunctions.RssUrl));
+                xml.Replace("\u0016", "");
+                string docc = xml.ToString();
+                doc.LoadXml(docc);
+
                 // B.Radera alla articles 
                 sql = "DELETE FROM rss";
                 cmd = new OleDbCommand(sql, objConn);
@@ -74,7 +84,7 @@ namespace foruminaspnet
 
                 // uppdatera senaste exekveringstid
                 DateTime d = DateTime.Now;
-                sql = "UPDATE misc SET val = '" + d.ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE param = 'rss_date'";
+                sql = "UPDATE misc SET value = '" + d.ToString("yyyy-MM-dd HH:mm:ss") + "' WHERE param = 'rss_date'";
                 cmd = new OleDbCommand(sql, objConn);
                 objConn.Open();
                 cmd.ExecuteNonQuery();
@@ -86,16 +96,6 @@ namespace foruminaspnet
                 string link = "";
                 string description = "";
                 string pubDate = "";
-
-                //läs in url och konvertera funkytecken
-                CommonFunctions CF = new CommonFunctions();
-
-                //trimma XML Document
-                XmlDocument doc = new XmlDocument();
-                StringBuilder xml = new StringBuilder(CF.GetHttpFile(CommonFunctions.RssUrl));
-                xml.Replace("\u0016", "");
-                string docc = xml.ToString();
-                doc.LoadXml(docc);
 
                 XmlNodeList items = doc.GetElementsByTagName("item");
 
@@ -127,6 +127,7 @@ namespace foruminaspnet
                     }
                     catch (Exception ex)
                     {
+                        objConn.Close();
                         Trace.Write("Execute_task() RSS ", ex.Message);
                     }
                 }

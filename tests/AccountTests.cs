@@ -58,7 +58,7 @@ public class AccountTests(Site site)
         Assert.Equal("/default.aspx", b.Location);
         string hash = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("secret1")));
         Assert.Equal(hash + "|1|j5member@example.com", site.Sql("SELECT strHash, strLevel, strEmail FROM forum_user WHERE strName = 'j5member'"));
-        Assert.Contains("New member registered: <b>j5member</b>", site.Sql("SELECT val FROM misc WHERE param = 'footer_message'"));
+        Assert.Contains("New member registered: <b>j5member</b>", site.Sql("SELECT value FROM misc WHERE param = 'footer_message'"));
         Assert.Contains("Log out", b.Get("Header.aspx"));
     }
 
@@ -87,6 +87,7 @@ public class AccountTests(Site site)
         string cookies = string.Join(";", b.Last.Headers.GetValues("Set-Cookie"));
         Assert.Contains("plan9id=" + site.Id("j6member"), cookies);
         Assert.Contains("expires=", cookies);
+        Assert.Contains(b.Last.Headers.GetValues("Set-Cookie"), c => c.StartsWith("strHash=") && c.Contains("httponly", StringComparison.OrdinalIgnoreCase));
         Assert.Contains("Log out", b.Get("Header.aspx"));
 
         Assert.StartsWith("Invalid login.", new Browser(site).Submit("login.aspx", F("txtName", "j6member", "passord", "secret2"), "btnLogIn"));

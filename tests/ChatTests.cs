@@ -28,6 +28,7 @@ public class ChatTests(Site site)
     {
         var b = site.Member("j22hours");
         site.Sql($"INSERT INTO chat VALUES ('{DateTime.Now.AddHours(-3):yyyy-MM-dd HH:mm:ss}', 'j22old', 'three hours ago')");
+        site.Sql($"INSERT INTO chat VALUES ('{DateTime.Now:yyyy-MM-dd HH:mm:ss}', 'j22null', NULL)");
         b.Submit("chat_input.aspx", F("chat", "/me waves", "hour", "2", "chat_refresh_sec", "60"), "Button1");
         string page = b.Get("chat.aspx");
         Assert.Contains(")&nbsp;j22hours waves", page);

@@ -176,6 +176,9 @@ public class ForumTests(Site site)
         b.Post(path, page, F("strSubject", "J13 edited", "strMessage", "after"), "Button1");
         Assert.Contains("* Post was edited: " + DateTime.Now.ToString("yyyy-MM-dd"), b.Get("message.aspx?id=" + id));
         Assert.Equal("J13 edited|after", site.Sql($"SELECT strSubject, strMessage FROM forum WHERE id = {id}"));
+        var other = site.Member("j13other");
+        other.Post(path, other.Get(path), F("strSubject", "J13 taken", "strMessage", "overwritten"), "Button1");
+        Assert.Equal("J13 edited|after", site.Sql($"SELECT strSubject, strMessage FROM forum WHERE id = {id}"));
     }
 
     [Fact]
@@ -207,6 +210,22 @@ public class ForumTests(Site site)
         var b = site.Member("j15member");
         Assert.Contains("text[img]http://127.0.0.1/a.png[/img]</textarea>", b.Submit("newMessage.aspx", F("strMessage", "text", "ddl", "[img]", "url_img", "http://127.0.0.1/a.png"), "Button3"));
         Assert.Contains("value=\"line[img]http://127.0.0.1/b.png[/img]\"", b.Submit("chat_input.aspx", F("chat", "line", "ImageList", "[img]", "url_img", "http://127.0.0.1/b.png"), "Button3"));
+
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var pictures = new System.Net.HttpListener();
+        pictures.Prefixes.Add($"http://127.0.0.1:{port}/");
+        pictures.Start();
+        int fetched = 0;
+        pictures.BeginGetContext(r => { try { var c = pictures.EndGetContext(r); fetched++; c.Response.Close(); } catch (Exception) { } }, null);
+        string id = b.NewThread("J15 pictures", $"[img]http://127.0.0.1:{port}/a.gif[/img] [img]pic.gif?a=1&b=2[/img] [url]http://example.com/?a=1&b=2[/url]");
+        string page = b.Get("message.aspx?id=" + id);
+        Assert.Equal(0, fetched);
+        pictures.Stop();
+        Assert.Contains("<img src=\"pic.gif?a=1&amp;b=2\"", page);
+        Assert.Contains("<a href=\"http://example.com/?a=1&amp;b=2\" target=_blank>", page);
     }
 
     [Fact]
@@ -258,7 +277,9 @@ public class ForumTests(Site site)
         b.NewThread("J18 one", "alpha beta gamma");
         b.NewThread("J18 two", "alpha only");
         b.Submit("Search.aspx", F("strSubject", "alpha beta", "strName", ""), "Button1");
-        Assert.Equal("/redirector.aspx?sec=1&page=message&searchQuery=alpha beta&name=&msg=Searching...", Uri.UnescapeDataString(b.Location));
+        Assert.Equal("/redirector.aspx?sec=1&page=message&searchQuery=alpha+beta&name=&msg=Searching...", b.Location);
+        b.Submit("Search.aspx", F("strSubject", "fish&chips", "strName", ""), "Button1");
+        Assert.Equal("/redirector.aspx?sec=1&page=message&searchQuery=fish%26chips&name=&msg=Searching...", b.Location);
         string page = b.Get("message.aspx?searchQuery=alpha+beta&name=");
         Assert.Contains("<b style='color:purple'><u>alpha</b></u> <b style='color:purple'><u>beta</b></u> gamma", page);
         Assert.DoesNotContain("alpha only", page);

@@ -70,7 +70,7 @@ public class MemberTests(Site site)
         Assert.Contains("Deleted 1 outdated PM:s (older than 183 days)", page);
         Assert.Matches("Deleted: [1-9]\\d* chat-posts \\(older than 2 days\\)", page);
         Assert.Equal("0|1|0|1", site.Sql("SELECT (SELECT count(*) FROM msg WHERE msgText = 'j27 old'), (SELECT count(*) FROM msg WHERE msgText = 'j27 new'), (SELECT count(*) FROM chat WHERE strMessage = 'j27 old'), (SELECT count(*) FROM chat WHERE strMessage = 'j27 new')"));
-        Assert.Equal("Forum was cleaned up by j27admin.", site.Sql("SELECT val FROM misc WHERE param = 'footer_message'"));
+        Assert.Equal("Forum was cleaned up by j27admin.", site.Sql("SELECT value FROM misc WHERE param = 'footer_message'"));
     }
 
     [Fact]
@@ -95,7 +95,7 @@ public class MemberTests(Site site)
         string feed = Path.Combine(site.Dir, "feed.xml");
         File.WriteAllText(feed, "<?xml version=\"1.0\"?><rss><channel>"
             + "<item><title>Older news</title><link>http://example.com/1</link><description>first</description><pubDate>Sat, 12 Dec 2026 10:00:00 GMT</pubDate></item>"
-            + "<item><title>Newest news</title><link>http://example.com/2</link><description>second</description><pubDate>Sun, 13 Dec 2026 09:00:00 GMT</pubDate></item>"
+            + "<item><title>Newest news: tea €5 + milk &lt; 6</title><link>http://example.com/2</link><description>second</description><pubDate>Sun, 13 Dec 2026 09:00:00 GMT</pubDate></item>"
             + "</channel></rss>");
         string config = Path.Combine(site.Dir, "web.config");
         string shipped = File.ReadAllText(config);
@@ -109,9 +109,14 @@ public class MemberTests(Site site)
         {
             Thread.Sleep(3000);
             new Browser(site).Get("worker.aspx");
-            Assert.Equal("Newest news|2026-12-13 09:00:00\nOlder news|2026-12-12 10:00:00", site.Sql("SELECT title, pubDate FROM rss ORDER BY pubDate DESC"));
-            Assert.Matches("<b>Newest news</b>.*<b>Older news</b>", new Browser(site).Get("rss.aspx"));
-            Assert.Contains("&raquo;&nbsp;Newest news </a>", site.Sql("SELECT val FROM misc WHERE param = 'footer_message'"));
+            Assert.Equal("Newest news: tea €5 + milk < 6|2026-12-13 09:00:00\nOlder news|2026-12-12 10:00:00", site.Sql("SELECT title, pubDate FROM rss ORDER BY pubDate DESC"));
+            Assert.Matches("<b>Newest news: tea €5 \\+ milk &lt; 6</b>.*<b>Older news</b>", new Browser(site).Get("rss.aspx"));
+            Assert.Contains("&raquo;&nbsp;Newest news: tea €5 + milk &lt; 6 </a>", site.Sql("SELECT value FROM misc WHERE param = 'footer_message'"));
+
+            File.WriteAllText(config, shipped.Replace("\"Rss.Url\" value=\"\"", $"\"Rss.Url\" value=\"file://{feed}.gone\"").Replace("\"Rss.Enabled\" value=\"false\"", "\"Rss.Enabled\" value=\"true\""));
+            Thread.Sleep(3000);
+            new Browser(site).Get("worker.aspx");
+            Assert.Equal("2", site.Sql("SELECT count(*) FROM rss"));
         }
         finally
         {
@@ -124,8 +129,11 @@ public class MemberTests(Site site)
     public void J30_FooterShowsTheMessageOnTheThreadListAndWelcomePage()
     {
         var member = site.Member("j30member");
-        site.Sql("UPDATE misc SET val = 'j30 footer', change_date = '2026-01-02 03:04:05' WHERE param = 'footer_message'");
+        site.Sql("UPDATE misc SET value = 'j30 footer', change_date = '2026-01-02 03:04:05' WHERE param = 'footer_message'");
         Assert.Contains("2026-01-02 03:04:05&nbsp; j30 footer", new Browser(site).Get("Welcome.aspx"));
         Assert.Contains("2026-01-02 03:04:05&nbsp; j30 footer", member.Get("Thread.aspx"));
+        site.Sql("UPDATE misc SET change_date = 'no date' WHERE param = 'footer_message'");
+        Assert.DoesNotContain("DateTime", new Browser(site).Get("Welcome.aspx"));
+        site.Sql("UPDATE misc SET change_date = '2026-01-02 03:04:05' WHERE param = 'footer_message'");
     }
 }

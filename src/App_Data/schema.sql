@@ -79,7 +79,7 @@ CREATE TABLE chat (
 
 CREATE TABLE misc (
 	param TEXT COLLATE NOCASE,
-	val TEXT,
+	value TEXT,
 	change_date TEXT
 );
 
@@ -96,8 +96,8 @@ CREATE TABLE smilisar (
 	filename TEXT
 );
 
-INSERT INTO misc (param, val, change_date) VALUES ('footer_message', 'Welcome!', '2026-01-01 00:00:00');
-INSERT INTO misc (param, val, change_date) VALUES ('rss_date', '', '2026-01-01 00:00:00');
+INSERT INTO misc (param, value, change_date) VALUES ('footer_message', 'Welcome!', '2026-01-01 00:00:00');
+INSERT INTO misc (param, value, change_date) VALUES ('rss_date', '', '2026-01-01 00:00:00');
 
 INSERT INTO smilisar (code, filename) VALUES (';-)', 'smiley5.gif');
 INSERT INTO smilisar (code, filename) VALUES (':-)', 'smiley1.gif');

@@ -20,7 +20,7 @@ namespace foruminaspnet.webcontrols
 		{
 			try
 			{
-				sql = "SELECT val,change_date FROM misc WHERE param = 'footer_message'";
+				sql = "SELECT value,change_date FROM misc WHERE param = 'footer_message'";
 				cmd = new OleDbCommand(sql, objConn);
 				objConn.Open();
 				dr = cmd.ExecuteReader();
@@ -31,7 +31,8 @@ namespace foruminaspnet.webcontrols
 			}
 			catch(System.Exception ex)
 			{
-				output.Write(ex.Message + ex.StackTrace);
+				objConn.Close();
+				Context.Trace.Write("footerMessage", ex.Message);
 			}
 		}
 	}

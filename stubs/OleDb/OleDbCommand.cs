@@ -86,7 +86,7 @@ namespace System.Data.OleDb
 				"CAST(julianday(date($2)) - julianday(date($1)) AS INTEGER)", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"GetDate\(\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\bLEN\(", "length(", RegexOptions.IgnoreCase);
-			sql = sql.Replace("@@IDENTITY", connection.LastInsertId.ToString());
+			sql = sql.Replace("@@IDENTITY", connection.LastInsertId == 0 ? "NULL" : connection.LastInsertId.ToString());
 			return sql.Replace("strVoters + ?", "strVoters || ?");
 		}
 	}

@@ -12,7 +12,7 @@ namespace System.Data.OleDb
 		private string connectionString;
 		internal SqliteConnection Sqlite;
 		internal List<SqliteDataReader> Readers = new List<SqliteDataReader>();
-		// @@IDENTITY: the last id inserted through this object, kept while it is closed and reopened.
+		// @@IDENTITY: the last id inserted through this object since it was opened, as in one SQL Server session.
 		internal long LastInsertId;
 
 		public OleDbConnection(string connectionString)
@@ -34,6 +34,7 @@ namespace System.Data.OleDb
 			string dataDirectory = AppDomain.CurrentDomain.GetData("DataDirectory") as string;
 			string cs = connectionString.Replace("|DataDirectory|", dataDirectory == null ? "" : dataDirectory.TrimEnd('/') + "/");
 			Sqlite = new SqliteConnection(cs);
+			LastInsertId = 0;
 			Sqlite.Open();
 			using (SqliteCommand pragma = new SqliteCommand("PRAGMA busy_timeout = 10000", Sqlite))
 			{

@@ -47,6 +47,11 @@ namespace System.Data.OleDb
 
 		public string GetString(int i)
 		{
+			// as OLE DB's reader does, a NULL is no string
+			if (reader.IsDBNull(i))
+			{
+				throw new InvalidCastException("Specified cast is not valid.");
+			}
 			return Convert.ToString(reader.GetValue(i));
 		}
 
