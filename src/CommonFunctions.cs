@@ -16,19 +16,19 @@ public class CommonFunctions
     public static string FilesRelativeUrl = ConfigurationSettings.AppSettings["Files.RelativeUrl"];  
     // Biblioteksplatsen/Aliasplatsen om installationen är installerad i ett subdirectory till web_root
     // exempelvis "" eller "/subdir"
-    public static bool IsVisitorsEnabled = (ConfigurationSettings.AppSettings["Visitors.Enabled"]!=null ? (ConfigurationSettings.AppSettings["Visitors.Enabled"].ToString().ToLower() == "true" ? true : false) : false);  
+    public static bool IsVisitorsEnabled = (ConfigurationSettings.AppSettings["Visitors.Enabled"]!=null ? ConfigurationSettings.AppSettings["Visitors.Enabled"].ToLower() == "true" : false);  
     // Ska antalet besökare visas?   
-    public static bool IsRssEnabled = (ConfigurationSettings.AppSettings["Rss.Enabled"]!=null ? (ConfigurationSettings.AppSettings["Rss.Enabled"].ToString().ToLower() == "true" ? true : false) : false);  
+    public static bool IsRssEnabled = (ConfigurationSettings.AppSettings["Rss.Enabled"]!=null ? ConfigurationSettings.AppSettings["Rss.Enabled"].ToLower() == "true" : false);  
     // Ska RSS-funktionen köras automatiskt från översidan ?  
-    public static string RssUrl = (ConfigurationSettings.AppSettings["Rss.Url"] != null ? ConfigurationSettings.AppSettings["Rss.Url"].ToString() : "" );       // URL till en RSS-feed, exempelvis "http://news.cnet.com/rss/gaming/0-1403-30-403-190.xml"
-    public static string RssName = (ConfigurationSettings.AppSettings["Rss.Name"] != null ? ConfigurationSettings.AppSettings["Rss.Name"].ToString() : "" );       // Namnet på feeden, exempelvis exempelvis "CNET"
-    public static string RssFooterPrefix = (ConfigurationSettings.AppSettings["Rss.Footer.Prefix"] != null ? ConfigurationSettings.AppSettings["Rss.Footer.Prefix"].ToString() : "RSS: " );       // Texten som ska pre-a akualitetstexten i sidfoten, exempelvis "RSS: [text från RSS-feed]"
-    public static bool IsFooterAdminMessageEnabled = (ConfigurationSettings.AppSettings["Admin.ShowActionInFooter.Enabled"]!=null ? (ConfigurationSettings.AppSettings["Admin.ShowActionInFooter.Enabled"].ToString().ToLower() == "true" ? true : false) : false);  
+    public static string RssUrl = (ConfigurationSettings.AppSettings["Rss.Url"] != null ? ConfigurationSettings.AppSettings["Rss.Url"] : "" );       // URL till en RSS-feed, exempelvis "http://news.cnet.com/rss/gaming/0-1403-30-403-190.xml"
+    public static string RssName = (ConfigurationSettings.AppSettings["Rss.Name"] != null ? ConfigurationSettings.AppSettings["Rss.Name"] : "" );       // Namnet på feeden, exempelvis exempelvis "CNET"
+    public static string RssFooterPrefix = (ConfigurationSettings.AppSettings["Rss.Footer.Prefix"] != null ? ConfigurationSettings.AppSettings["Rss.Footer.Prefix"] : "RSS: " );       // Texten som ska pre-a akualitetstexten i sidfoten, exempelvis "RSS: [text från RSS-feed]"
+    public static bool IsFooterAdminMessageEnabled = (ConfigurationSettings.AppSettings["Admin.ShowActionInFooter.Enabled"]!=null ? ConfigurationSettings.AppSettings["Admin.ShowActionInFooter.Enabled"].ToLower() == "true" : false);  
     // Ska misc-tabellens data visas i sidfoten?
-    public static string AdminCleaningDBDeletePMsOlderThandays = (ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.PMs.OlderThan.days"] != null ? ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.PMs.OlderThan.days"].ToString() : "183" );       // Antal dagar innan gamla PMs tas bort
-    public static string AdminCleaningDBDeleteChatpostsOlderThandays = (ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.Chatposts.OlderThan.days"] != null ? ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.Chatposts.OlderThan.days"].ToString() : "2" );       // Antal dagar innan gamla chattinlägg tas bort
-    public static string SearchHighLightColor = (ConfigurationSettings.AppSettings["Search.HighLight.Color"] != null ? ConfigurationSettings.AppSettings["Search.HighLight.Color"].ToString() : "purple" );       // Vid sökvians av trådar Görs ett table-element runt förekommanden med denna bakgrundsfärg (css)
-    public static string WelcomePage = (ConfigurationSettings.AppSettings["WelcomePage.Show"] != null ? ConfigurationSettings.AppSettings["WelcomePage.Show"].ToString().ToLower() : "always" );       // visa välkomstsidan automatiskt:  onlyForGuest, always, neverNow
+    public static string AdminCleaningDBDeletePMsOlderThandays = (ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.PMs.OlderThan.days"] != null ? ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.PMs.OlderThan.days"] : "183" );       // Antal dagar innan gamla PMs tas bort
+    public static string AdminCleaningDBDeleteChatpostsOlderThandays = (ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.Chatposts.OlderThan.days"] != null ? ConfigurationSettings.AppSettings["Admin.CleaningDB.Delete.Chatposts.OlderThan.days"] : "2" );       // Antal dagar innan gamla chattinlägg tas bort
+    public static string SearchHighLightColor = (ConfigurationSettings.AppSettings["Search.HighLight.Color"] != null ? ConfigurationSettings.AppSettings["Search.HighLight.Color"] : "purple" );       // Vid sökvians av trådar Görs ett table-element runt förekommanden med denna bakgrundsfärg (css)
+    public static string WelcomePage = (ConfigurationSettings.AppSettings["WelcomePage.Show"] != null ? ConfigurationSettings.AppSettings["WelcomePage.Show"].ToLower() : "always" );       // visa välkomstsidan automatiskt:  onlyForGuest, always, neverNow
 
 string sql  = null;
 OleDbDataReader dr = null;
@@ -186,23 +186,23 @@ public string strProtected = " protected = 'no' ";
 
     public string GetLatestPostTime()
     {
-        string s = "";
-        string s2 = "";
+        string postDate = "";
+        string editDate = "";
         sql = "SELECT TOP 1 strDate FROM forum ORDER BY id DESC";
         
         cmd = new OleDbCommand(sql, objConn);
         objConn.Open();
         OleDbDataReader dr = cmd.ExecuteReader();
-        if (dr.Read()) { if (!dr.IsDBNull(0)) { s = dr.GetString(0); } }
+        if (dr.Read()) { if (!dr.IsDBNull(0)) { postDate = dr.GetString(0); } }
         objConn.Close();
         sql = "SELECT TOP 1 strEditDate FROM forum ORDER BY strEditDate DESC";
         
         cmd = new OleDbCommand(sql, objConn);
         objConn.Open();
         dr = cmd.ExecuteReader();
-        if (dr.Read()) { if (!dr.IsDBNull(0)) { s2 = dr.GetString(0); } }
+        if (dr.Read()) { if (!dr.IsDBNull(0)) { editDate = dr.GetString(0); } }
         objConn.Close();
-        return s + s2;
+        return postDate + editDate;
     }
 
     public string GetLevel()
@@ -374,25 +374,25 @@ public string strProtected = " protected = 'no' ";
     private int GetSecondsDependingOnHours()
     {
         System.Random ran = new Random();
-        int _20 = 90;
+        int seconds = 90;
         int hh = System.DateTime.Now.Hour;
         if ((hh >= 15) && (hh <= 19))
         {
-            _20 = 55;
+            seconds = 55;
         }
         if ((hh >= 20) && (hh <= 23))
         {
-            _20 = 40;
+            seconds = 40;
         }
         if ((hh >= 0) && (hh <= 2))
         {
-            _20 = 80;
+            seconds = 80;
         }
-        return ran.Next(_20, (_20 + _20 + _20));
+        return ran.Next(seconds, (seconds + seconds + seconds));
 
     }
 
-    public void update_RSS(String url, int s)
+    public void update_RSS(String url, int seconds)
     {
         // gets RSS from URL and Stores it in rss (Table)
         try
@@ -439,8 +439,7 @@ public string strProtected = " protected = 'no' ";
 
                 fileText = fileText.Replace("\u0016", "");  // some (cnet?) creates XML-error with this otherwise in feed
     
-                string s4 = fileText.ToString();
-                doc.LoadXml(s4);
+                doc.LoadXml(fileText.ToString());
 
 	            System.Xml.XmlNodeList items = doc.GetElementsByTagName("item");
 
@@ -452,7 +451,7 @@ public string strProtected = " protected = 'no' ";
                     description = item.SelectSingleNode("description").InnerText;
                     id = GetIdFromLink(linkarna, "&a=");  // if this changes, you need to change URL backwards in views.asxpx func rss_item_add_url()
 
-                    sql = "INSERT INTO rss (title,rss_name,link,description,id,seconds) VALUES(?,'DN',?,?,?," + s + ")";
+                    sql = "INSERT INTO rss (title,rss_name,link,description,id,seconds) VALUES(?,'DN',?,?,?," + seconds + ")";
                     
                     cmd = new OleDbCommand(sql, objConn);
                     cmd.Parameters.AddWithValue("?", title_nr);
@@ -508,15 +507,15 @@ public string strProtected = " protected = 'no' ";
 
     public string Get_plan9id()
     {
-        string s1 = "";
-        string s2 = "";
+        string id = "";
+        string plan9id = "";
         string pass = "";
 
         // kolla cookies
         HttpCookie cookie_id = System.Web.HttpContext.Current.Request.Cookies["plan9id"];
         if (cookie_id != null)
         {
-            s1 = cookie_id.Value;
+            id = cookie_id.Value;
         }
         HttpCookie cookie_pass = System.Web.HttpContext.Current.Request.Cookies["strHash"];
         if (cookie_pass != null)
@@ -525,19 +524,19 @@ public string strProtected = " protected = 'no' ";
         }
 
         // cookies kollas... id returneras om korrekt inlogg finns i plan9gruppcookies
-        if ((s1 != "") && (pass != ""))
+        if ((id != "") && (pass != ""))
         {
             sql = "SELECT strName,strLevel FROM forum_user WHERE id = ? AND strHash = ?";
             
             cmd = new OleDbCommand(sql, objConn);
-            cmd.Parameters.AddWithValue("?", s1);
+            cmd.Parameters.AddWithValue("?", id);
             cmd.Parameters.AddWithValue("?", pass);
             if (objConn.State.ToString() == "Closed") { objConn.Open(); }
             dr = cmd.ExecuteReader();
             if (dr.Read())
             {
-                System.Web.HttpContext.Current.Trace.Write("<br>id:" + s1);
-                s2 = s1;
+                System.Web.HttpContext.Current.Trace.Write("<br>id:" + id);
+                plan9id = id;
             }
             else
             {
@@ -545,7 +544,7 @@ public string strProtected = " protected = 'no' ";
             }
             objConn.Close();
         }
-        return s2;
+        return plan9id;
     }
     public int Get_plan9id_from_strName(string name)
     {
@@ -582,7 +581,7 @@ public string strProtected = " protected = 'no' ";
 
     public string Get_strName()
     {
-        string s2 = "";
+        string s = "";
         if (this.Get_plan9id() != "")
         {
             try
@@ -594,7 +593,7 @@ public string strProtected = " protected = 'no' ";
             dr = cmd.ExecuteReader();
             if (dr.Read())
             {
-                s2 = dr.GetString(0);
+                s = dr.GetString(0);
             }
             objConn.Close();
             }
@@ -603,20 +602,20 @@ public string strProtected = " protected = 'no' ";
                 System.Web.HttpContext.Current.Trace.Write("Get_strName() id = " + Get_plan9id(), ex.Message);
             }
         }
-        return s2;
+        return s;
     }
 
-    public string Get_velrinex_password()
+    public string Get_velrinex_level()
     {
-        string s2 = "guest";
+        string level = "guest";
         // kollar cookies
-        string s3 = "";
+        string id = "";
         string pass = "";
 
         HttpCookie cookie_id = System.Web.HttpContext.Current.Request.Cookies["plan9id"];
         if (cookie_id != null)
         {
-            s3 = cookie_id.Value;
+            id = cookie_id.Value;
         }
         HttpCookie cookie_pass = System.Web.HttpContext.Current.Request.Cookies["strHash"];
         if (cookie_pass != null)
@@ -625,19 +624,19 @@ public string strProtected = " protected = 'no' ";
         }
 
         // cookies kollas... id returneras
-        if ((s3 != "") && (pass != ""))
+        if ((id != "") && (pass != ""))
         {
             sql = "SELECT strLevel FROM forum_user WHERE id = ? AND strHash = ?";
             
             cmd = new OleDbCommand(sql, objConn);
-            cmd.Parameters.AddWithValue("?", s3);
+            cmd.Parameters.AddWithValue("?", id);
             cmd.Parameters.AddWithValue("?", pass);
             objConn.Open();
             dr = cmd.ExecuteReader();
-            if (dr.Read()) { s2 = dr.GetString(0); }
+            if (dr.Read()) { level = dr.GetString(0); }
             objConn.Close();
         }
-        return s2;
+        return level;
     }
 
     public void check_visitorsDaily(int count)
@@ -714,10 +713,10 @@ public string strProtected = " protected = 'no' ";
         try
         {
             System.Text.Encoding enc = System.Text.Encoding.UTF8;
-            System.Net.HttpWebRequest resquest = null;
+            System.Net.HttpWebRequest request = null;
             try
             {
-                resquest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
             }
             catch(Exception ex)
             {
@@ -729,18 +728,18 @@ public string strProtected = " protected = 'no' ";
             System.Net.HttpWebResponse resp = null;
             System.Version httpVersion;
 
-            resquest.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.0; .NET CLR 1.1.4322; .NET CLR 1.0.3705)";
-            resquest.Accept = "image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/x-shockwave-flash, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, */*";
-            resquest.ContentType = "text/html";
-            resquest.Method = "GET";
-            resquest.Headers.Add("SERVER_PROTOCOL","HTTP/1.1");
-            resquest.Headers.Add("a", "true");
-            resquest.AllowAutoRedirect = true;
-            resquest.Timeout = 2000;
+            request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.0; .NET CLR 1.1.4322; .NET CLR 1.0.3705)";
+            request.Accept = "image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/x-shockwave-flash, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, */*";
+            request.ContentType = "text/html";
+            request.Method = "GET";
+            request.Headers.Add("SERVER_PROTOCOL","HTTP/1.1");
+            request.Headers.Add("a", "true");
+            request.AllowAutoRedirect = true;
+            request.Timeout = 2000;
 
             try
             {
-                resp = (System.Net.HttpWebResponse)resquest.GetResponse();
+                resp = (System.Net.HttpWebResponse)request.GetResponse();
             }
             catch (Exception ex)
             {
@@ -1005,11 +1004,7 @@ public string strProtected = " protected = 'no' ";
         string s = "";
         try
         {
-            System.Net.DnsPermission envPerm = 
-                new System.Net.DnsPermission(System.Security.Permissions.PermissionState.Unrestricted);
             System.Net.IPHostEntry host = System.Net.Dns.Resolve(hostString);
-            System.Net.IPAddress[] addrAry = host.AddressList;
-            string[] aliases = host.Aliases;
             s += host.HostName;
         }
         catch {}
@@ -1106,9 +1101,8 @@ public string strProtected = " protected = 'no' ";
         {
             string status = "";
 
-            System.Text.StringBuilder fileText = new System.Text.StringBuilder(this.GetHttpWebRequest(url));
-            string s4 = fileText.ToString();
-            doc.LoadXml(s4);
+            string xml = this.GetHttpWebRequest(url);
+            doc.LoadXml(xml);
             XmlNodeList items = doc.GetElementsByTagName("gamespy");
             foreach (XmlNode item in items)
             {
@@ -1121,7 +1115,7 @@ public string strProtected = " protected = 'no' ";
             if (status == "0")  
             {
                 System.IO.StreamWriter file = new System.IO.StreamWriter(path);
-                file.Write(s4);
+                file.Write(xml);
                 file.Close();
             }
  
@@ -1535,17 +1529,17 @@ public string strProtected = " protected = 'no' ";
     {
         string s = "";
         if (prot == null) { prot = "no"; }
-        const int k = 3; 
-        const int o = 13; 
-        const int m = 10; 
-        const int l = 24;
-        int t = 0; 
-        int g = 0; 
-        int i = 0; 
-        String c = "images/bg_stealth.gif";
-        String e = ""; 
-        String f = ""; 
-        String n = "Röstare visas efter avslutat poll.";
+        const int c_start_at = 3; 
+        const int c_hits_start_at = 13; 
+        const int c_list_length = 10; 
+        const int c_voters_at = 24;
+        int daysLeft = 0; 
+        int hits = 0; 
+        int width = 0; 
+        String barImage = "images/bg_stealth.gif";
+        String widthText = ""; 
+        String status = ""; 
+        String voters = "Röstare visas efter avslutat poll.";
         if (id.Length > 0)
         {
             sql = "SELECT * FROM poll WHERE Id = ?";
@@ -1557,41 +1551,41 @@ public string strProtected = " protected = 'no' ";
             if (dr2.Read())
             {
                 System.Web.HttpContext.Current.Trace.Write("H I T ", "id dr.read()");
-                DateTime D1 = System.DateTime.Now.AddDays(1);
+                DateTime endDate = System.DateTime.Now.AddDays(1);
      
                 if (!dr2.IsDBNull(1))
                 {
-                    D1 = System.DateTime.Parse(dr2.GetString(1));
-                    TimeSpan D = D1 - System.DateTime.Now;
-                    t = D.Days + 1;
+                    endDate = System.DateTime.Parse(dr2.GetString(1));
+                    TimeSpan timeLeft = endDate - System.DateTime.Now;
+                    daysLeft = timeLeft.Days + 1;
                 }
                 System.Web.HttpContext.Current.Trace.Write("H I T ", "date");
                 
-                if (t < 1){ f = "finished [" + D1.ToShortDateString() + "].";}else{f = "days left (incl. today): " + t  ;}
-                if (t < 1)
+                if (daysLeft < 1){ status = "finished [" + endDate.ToShortDateString() + "].";}else{status = "days left (incl. today): " + daysLeft  ;}
+                if (daysLeft < 1)
                 {
-                    n = dr2.GetString(l);
-                    n = n.Replace(",", ", ");
+                    voters = dr2.GetString(c_voters_at);
+                    voters = voters.Replace(",", ", ");
                 }
-                s = s + "<span ><b>POLL</b></span>&nbsp;&nbsp;" + f;
+                s = s + "<span ><b>POLL</b></span>&nbsp;&nbsp;" + status;
                 s += "<img src=images/transparent.gif width=100 height=3 border=0><BR>";
 		            s = s + "<br><b>" + dr2.GetString(2) + "</b><br><img src=images/transparent.gif width=100 height=4><br><table width='280' cellpadding=0 cellspacing=0 border=0><tr><td valign=top><table border=0 cellpadding=2 cellspacing=1>";
-                for (int j = 0; j <= m - 1; j++)
+                for (int j = 0; j <= c_list_length - 1; j++)
                 {
                     System.Web.HttpContext.Current.Trace.Write("i: ", j.ToString());
-                    g = 0; e = "0";
-                    if ( (!dr2.IsDBNull(k + j)) && (!dr2.IsDBNull(o + j)) && (dr2.GetString(k + j).Length > 0))
+                    hits = 0; widthText = "0";
+                    if ( (!dr2.IsDBNull(c_start_at + j)) && (!dr2.IsDBNull(c_hits_start_at + j)) && (dr2.GetString(c_start_at + j).Length > 0))
                     {
-                        if (!dr2.IsDBNull(o + j))
+                        if (!dr2.IsDBNull(c_hits_start_at + j))
                         {
-                            g = dr2.GetInt32(o + j); i = g * 8; e = i.ToString();
+                            hits = dr2.GetInt32(c_hits_start_at + j); width = hits * 8; widthText = width.ToString();
                         }
-                        s = s + "<tr><td>" + dr2.GetString(k + j) + "</td><td NOWRAP><img src=" + c + " width=" + e + " height=12> [" + g + "]</td></tr>";
+                        s = s + "<tr><td>" + dr2.GetString(c_start_at + j) + "</td><td NOWRAP><img src=" + barImage + " width=" + widthText + " height=12> [" + hits + "]</td></tr>";
                     }
                 }
-                if (t < 1)
+                if (daysLeft < 1)
                 {
-                    s = s + "<tr><td colspan=2 class=message><span >Röstat:</span> " + n + "</td></tr>";
+                    s = s + "<tr><td colspan=2 class=message><span >Röstat:</span> " + voters + "</td></tr>";
                 }
 		        s += "</table></td></tr></table><img src=images/transparent.gif width=100 height=5 border=0><BR>";
 
@@ -1885,16 +1879,16 @@ public string strProtected = " protected = 'no' ";
         System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(10, 40, width - 20, height - 85);
         float w1 = 0;  // Starting angle
         float w2 = v1 + v2;    // Sum of both values
-        float swa_1 = (((float)v1) / w2) * 360;  // Calculate sweep angle for this section
-        float swa_2 = (((float)v2) / w2) * 360;
-        int p1 = System.Convert.ToInt32(((float)v1)/w2*100);
-        int p2 = System.Convert.ToInt32(((float)v2)/w2*100);
+        float swa_1 = (v1 / w2) * 360;  // Calculate sweep angle for this section
+        float swa_2 = (v2 / w2) * 360;
+        int p1 = System.Convert.ToInt32(v1/w2*100);
+        int p2 = System.Convert.ToInt32(v2/w2*100);
 
         // Create custom colors and brushes.
         System.Drawing.SolidBrush bg = new System.Drawing.SolidBrush(bg_color);
         System.Drawing.SolidBrush Brush1  = new  System.Drawing.SolidBrush(v1_color);
         System.Drawing.SolidBrush Brush2  = new  System.Drawing.SolidBrush(v2_color);
-        System.Drawing.SolidBrush blackBrush  = new  System.Drawing.SolidBrush(System.Drawing.Color.Tomato);
+        System.Drawing.SolidBrush textBrush  = new  System.Drawing.SolidBrush(System.Drawing.Color.Tomato);
         System.Drawing.Pen penTransparent_1 = new System.Drawing.Pen(System.Drawing.Color.FromArgb(255, 169, 151), 1);
 
         // Fill background (transparent)
@@ -1905,8 +1899,8 @@ public string strProtected = " protected = 'no' ";
         // Draw second pie slice.
         g.FillPie(Brush1, rectangle, swa_1, swa_2);
 
-        System.Drawing.Font ArialFont = new System.Drawing.Font("Verdana", 7, System.Drawing.FontStyle.Bold);
-        System.Drawing.Font ArialFont2 = new System.Drawing.Font("Verdana", 7, System.Drawing.FontStyle.Regular);
+        System.Drawing.Font headerFont = new System.Drawing.Font("Verdana", 7, System.Drawing.FontStyle.Bold);
+        System.Drawing.Font legendFont = new System.Drawing.Font("Verdana", 7, System.Drawing.FontStyle.Regular);
         System.Drawing.StringFormat drawFormat = new System.Drawing.StringFormat();
         drawFormat.Alignment = System.Drawing.StringAlignment.Center;
         drawFormat.LineAlignment = System.Drawing.StringAlignment.Center;
@@ -1914,11 +1908,11 @@ public string strProtected = " protected = 'no' ";
         drawFormat2.Alignment = System.Drawing.StringAlignment.Near;
         drawFormat2.LineAlignment = System.Drawing.StringAlignment.Near;
 
-        g.DrawString(header, ArialFont, blackBrush, new System.Drawing.Rectangle(0,0,width,40), drawFormat);
+        g.DrawString(header, headerFont, textBrush, new System.Drawing.Rectangle(0,0,width,40), drawFormat);
         g.FillRectangle(Brush2,6,height-40,10,14);
-        g.DrawString(txt_v1 + " (" + p1 + "%)", ArialFont2, blackBrush, new System.Drawing.Rectangle(22,height-38,width-36,20), drawFormat2);
+        g.DrawString(txt_v1 + " (" + p1 + "%)", legendFont, textBrush, new System.Drawing.Rectangle(22,height-38,width-36,20), drawFormat2);
         g.FillRectangle(Brush1,6,height-20,10,14);
-        g.DrawString(txt_v2 + " (" + p2 + "%)", ArialFont2, blackBrush, new System.Drawing.Rectangle(22,height-18,width-36,20), drawFormat2);
+        g.DrawString(txt_v2 + " (" + p2 + "%)", legendFont, textBrush, new System.Drawing.Rectangle(22,height-18,width-36,20), drawFormat2);
 
         if (makeBlackTransparent) { bitmap_1.MakeTransparent(System.Drawing.Color.Black); }  // maketransparent must alway be black back/forecolor
         bitmap_1.Save("d:\\customers\\forum.example\\wwwroot\\dynamic_files\\" + filename + ".png", System.Drawing.Imaging.ImageFormat.Png);
