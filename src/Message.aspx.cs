@@ -69,7 +69,7 @@ namespace foruminaspnet
 			{
 				if (Request.QueryString["searchQuery"]!="" || (Request.QueryString["name"]+"")!="")
 				{
-					load_seachQuery(Request.QueryString["searchQuery"].ToString(), Request.QueryString["name"]);
+					load_searchQuery(Request.QueryString["searchQuery"].ToString(), Request.QueryString["name"]);
 					this.DataBind();
 				}
 				if (Request.QueryString["searchQuery"]=="")
@@ -222,12 +222,12 @@ namespace foruminaspnet
 			myDataTable.Columns.Add("pid");
 			myDataTable.Columns.Add("pidx");
 			
-			string voters_ids = Common.Get_strName() + "";
+			string voter_name = Common.Get_strName() + "";
 			while (Reader.Read())
 			{
-				if (idx==0 && !Reader.IsDBNull(9) && voters_ids != "")
+				if (idx==0 && !Reader.IsDBNull(9) && voter_name != "")
 				{
-					if (Common.IsVoter(Reader.GetValue(9).ToString(), voters_ids) || Common.IsPollOutdated(Reader.GetValue(9).ToString()) )
+					if (Common.IsVoter(Reader.GetValue(9).ToString(), voter_name) || Common.IsPollOutdated(Reader.GetValue(9).ToString()) )
 					{
 						//Display poll results.
 						poll.Text = "<br>" + Common.message_get_poll(Reader.GetInt32(9).ToString(), Reader.GetValue(2).ToString() /*protected String */, Reader.GetString(0));
@@ -359,7 +359,7 @@ namespace foruminaspnet
 			myConnection.Close();
 		}
 
-		protected  void load_seachQuery(string q, object n)
+		protected  void load_searchQuery(string q, object n)
 		{
 			if (q == null && n == null) {return;}
 			string nq = "";
@@ -368,7 +368,7 @@ namespace foruminaspnet
 			}
 			
 			q = q.Replace("'", "");
-			string id = "";
+			string prot = "";
 			string timestamps = "";
 			string EditedStamp = "";
 			int idx=0;
@@ -413,14 +413,14 @@ namespace foruminaspnet
 				while (SearchReader.Read())
 				{
 					idx++;
-					id = SearchReader.GetString(2);
+					prot = SearchReader.GetString(2);
 
 					lockimage = "";
-					if  (id == "half")
+					if  (prot == "half")
 					{
 							lockimage = "<img src='images/unlock.gif' width=9 height=11>&nbsp;";
 					}
-					if  (id == "yes")
+					if  (prot == "yes")
 					{
 							lockimage = "<img src='images/lock.gif' width=9 height=11>&nbsp;";
 					}
@@ -502,29 +502,29 @@ namespace foruminaspnet
 		protected string highLightSearchQuery(string t, string q)
 		{ 
 			string s = "";
-			string c = "<b style='color:"+ CommonFunctions.SearchHighLightColor +"'><u>"; 
-			int m = 0;
+			string highLight = "<b style='color:"+ CommonFunctions.SearchHighLightColor +"'><u>"; 
+			int pos = 0;
 
 			string[] searchwordsArr = q.Split(" ".ToCharArray());
 
 			if(t != null && q != null && q.IndexOf(" ") < 1 ) //if there are no " " after charindex so just 1 word
 			{
-				m = t.ToLower().IndexOf(q.ToLower());
-				if (m < 0) return t;
-				s = t.Insert(m , c);
-				s = s.Insert(m + q.Length + c.Length, "</b></u>");
+				pos = t.ToLower().IndexOf(q.ToLower());
+				if (pos < 0) return t;
+				s = t.Insert(pos , highLight);
+				s = s.Insert(pos + q.Length + highLight.Length, "</b></u>");
 			} 
 			else
 			{ 
 				s =t;
 				for(int i=0; i< searchwordsArr.Length; i++)
 				{
-					m = s.ToLower().IndexOf(searchwordsArr[i].ToLower());
-					if (m < 0) continue;
-					s = s.Insert(m , "\u0001");
-					s = s.Insert(m + searchwordsArr[i].Length + 1, "\u0002");
+					pos = s.ToLower().IndexOf(searchwordsArr[i].ToLower());
+					if (pos < 0) continue;
+					s = s.Insert(pos , "\u0001");
+					s = s.Insert(pos + searchwordsArr[i].Length + 1, "\u0002");
 				}
-				s = s.Replace("\u0001", c).Replace("\u0002", "</b></u>");
+				s = s.Replace("\u0001", highLight).Replace("\u0002", "</b></u>");
 			}
 			
 			return s;

@@ -62,11 +62,11 @@ namespace foruminaspnet
 		{
 			if(Request.QueryString["action"] == null)
 			{
-				this.SetFocus(strSubject.UniqueID.ToString());
+				this.SetFocus(strSubject.UniqueID);
 			}
 			else
 			{
-				this.SetFocus(strMessage.UniqueID.ToString());
+				this.SetFocus(strMessage.UniqueID);
 			}
 
 
@@ -274,26 +274,26 @@ namespace foruminaspnet
 			//Add message
 			if(Id.Text.Length < 1)
 			{
-				string type = "no";
-				string isPlan9Admin = "0";
+				string protect = "no";
+				string type = "0";
 				if(half.Checked)
 				{
-					type = "half";
+					protect = "half";
 				}
 				if(yes.Checked)
 				{
-					type = "yes";
+					protect = "yes";
 				}
 				if(no.Checked)
 				{
-					type = "no";
+					protect = "no";
 				}
 				if(TypeOneBox.Checked)
 				{
-					isPlan9Admin = "1";
+					type = "1";
 				}
 
-				msgId = Functions.message_add_new(Functions.fixa_insert(strMessage.Text),Functions.fixa_insert(strSubject.Text),type,isPlan9Admin);
+				msgId = Functions.message_add_new(Functions.fixa_insert(strMessage.Text),Functions.fixa_insert(strSubject.Text),protect,type);
 
 				if(poll_yes.Checked && txtAnswer_1.Text.Length > 0 && txtQuestion.Text.Length > 1)
 				{
@@ -319,26 +319,26 @@ namespace foruminaspnet
 			//Update message
 			if(Id.Text.Length > 0 && action.Text == "edit" && Functions.message_IsValidForCurrentUserToUpdate(Id.Text))
 			{
-				string type = "no";
-				string isPlan9Admin = "0";
+				string protect = "no";
+				string type = "0";
 				if(half.Checked)
 				{
-					type = "half";
+					protect = "half";
 				}
 				if(no.Checked)
 				{
-					type = "no";
+					protect = "no";
 				}
 				if(yes.Checked)
 				{
-					type = "yes";
+					protect = "yes";
 				}
 				if(TypeOneBox.Checked)
 				{
-					isPlan9Admin = "1";
+					type = "1";
 				}
 
-				Functions.message_update(Id.Text, Functions.fixa_insert(strMessage.Text),Functions.fixa_insert(strSubject.Text),type,isPlan9Admin);
+				Functions.message_update(Id.Text, Functions.fixa_insert(strMessage.Text),Functions.fixa_insert(strSubject.Text),protect,type);
 				msg.Text = "Inlägget uppdaterat.";
 				msgId = Id.Text;
 			}
