@@ -1,4 +1,4 @@
-<%@ Page language="c#" Inherits="foruminaspnet.form1" AutoEventWireup="false" %>
+<%@ Page language="c#" Inherits="foruminaspnet.chat_input" AutoEventWireup="false" %>
 <html>
 <body>
 <form runat="server">

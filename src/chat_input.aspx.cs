@@ -16,7 +16,7 @@ namespace foruminaspnet
 	/// <summary>
 	/// Summary description for Form1.
 	/// </summary>
-	public class form1 : System.Web.UI.Page {
+	public class chat_input : System.Web.UI.Page {
 
 	    public string sql;
         public string refresh;
@@ -37,7 +37,7 @@ namespace foruminaspnet
 		protected System.Web.UI.WebControls.Literal css_file;
 
 	    private void Page_Load(object sender, System.EventArgs e) {
-        	SetFocus(chat.UniqueID.ToString()); 
+        	SetFocus(chat.UniqueID); 
 		    if (!IsPostBack) {
 		        hour.Text = CommonFunctions.Get_Forum_user_StringValue(CF.Get_plan9id(),"chat_hour");
 
@@ -79,7 +79,7 @@ namespace foruminaspnet
     		     return 
     		     			"parent.frames[\"chat\"].location.href=\"chat.aspx\";\n"+
                             "window.focus();\n"+
-				            "document.getElementById(\"" + chat.UniqueID.ToString() + "\").focus(); \n"+
+				            "document.getElementById(\"" + chat.UniqueID + "\").focus(); \n"+
 				            "//location.href=\"chat_input.aspx\";";
     		    }
 		    return "";
@@ -141,9 +141,7 @@ namespace foruminaspnet
 
 		private void Button3_Click(object sender, System.EventArgs e) {
 			string sText = ImageList.SelectedItem.Value;
-			TextBox c = chat;
-			string s = c.Text; 
-			c.Text = String.Concat(new string[] { s, sText, url_img.Text, sText.Substring(0, 1), "/", sText.Substring(1, sText.Length - 1) });
+			chat.Text = chat.Text + sText + url_img.Text + sText.Substring(0, 1) + "/" + sText.Substring(1, sText.Length - 1);
 			url_img.Text = "";
 		}
 
