@@ -81,10 +81,9 @@ namespace foruminaspnet
 		#endregion
 	
 		private void btnSkicka_Click(object sender, System.EventArgs e) {
-		    string S;
-		    S = "INSERT INTO msg (msgGetId,msgText,msgDate,msgSendId) VALUES(?,?,'"+DateTime.Now.ToString("yyyy-MM-dd HH:mm")+"',?)";
+		    sql = "INSERT INTO msg (msgGetId,msgText,msgDate,msgSendId) VALUES(?,?,'"+DateTime.Now.ToString("yyyy-MM-dd HH:mm")+"',?)";
 		    objConn = new OleDbConnection(ConfigurationSettings.AppSettings["strConn"]);	    
-		    cmd = new OleDbCommand(S,objConn);
+		    cmd = new OleDbCommand(sql,objConn);
 		    cmd.Parameters.Add(new OleDbParameter("msgGetId", int.Parse(msgGetId.SelectedItem.Value)));
 		    cmd.Parameters.Add(new OleDbParameter("msgText", CF.fixa_insert(txtMessage.Text)));
 		    cmd.Parameters.Add(new OleDbParameter("msgSendId", CF.Get_plan9id()));

@@ -74,7 +74,7 @@ namespace foruminaspnet
 			if ((strK.IndexOf("[hr]")) > -1)
 				strK = strK.Replace("[hr]", "<hr noshade size=1>");
 
-			return strK.ToString();
+			return strK;
 		}
 		public string replaceIMGTags(string strK)
 		{
@@ -126,7 +126,7 @@ namespace foruminaspnet
 			if (replaced && (strK.IndexOf("[img]")) > -1 && (strK.IndexOf("[/img]")) > 5 && (strK.IndexOf("[img][/img]")) < 0)
 				strK = replaceIMGTags(strK);
 
-			return strK.ToString();
+			return strK;
 		}
 		private bool isPublicHost(string host)
 		{
@@ -145,11 +145,11 @@ namespace foruminaspnet
 
 			string CACHESMILEYARRAYLIST = "PLAN9_SMILEYS_ARRAYLIST";
 			string[] CODESANDFILENAMES;
-			ArrayList a1 = System.Web.HttpContext.Current.Cache.Get(CACHESMILEYARRAYLIST) as ArrayList;
+			ArrayList smileys = System.Web.HttpContext.Current.Cache.Get(CACHESMILEYARRAYLIST) as ArrayList;
 			//do we need to load the ArrayList we stored in cache ?
 
 			
-			if (a1 == null)
+			if (smileys == null)
 			{
 				ArrayList SLIST = new ArrayList();
 				sql="SELECT code,filename FROM smilisar ORDER BY ID";
@@ -165,10 +165,10 @@ namespace foruminaspnet
 				}
 				objConn.Close();
 				System.Web.HttpContext.Current.Cache.Add(CACHESMILEYARRAYLIST, SLIST, null, System.DateTime.MaxValue, TimeSpan.FromMinutes(180), System.Web.Caching.CacheItemPriority.Default, null);
-				a1=SLIST;
+				smileys=SLIST;
 			}
 
-			foreach (string row in a1 )
+			foreach (string row in smileys )
 			{
 				CODESANDFILENAMES = row.Split("|".ToCharArray(),2);
 			
@@ -348,7 +348,7 @@ namespace foruminaspnet
 			strK = strK.Replace(":grey:", "<img src=images/icon_grey.gif align=absmiddle hspace=2>");
 			strK = strK.Replace(":poker:", "<img src=images/icon_poker.gif align=absmiddle hspace=2>");
 			
-			return strK.ToString();
+			return strK;
 		}
 
 	

@@ -49,13 +49,13 @@ using System;
 		#endregion
 
 		private void btnLogIn_Click(object sender, System.EventArgs e) {
-			System.Data.OleDb.OleDbConnection objConn = new System.Data.OleDb.OleDbConnection(ConfigurationSettings.AppSettings["strConn"].ToString());
+			System.Data.OleDb.OleDbConnection objConn = new System.Data.OleDb.OleDbConnection(ConfigurationSettings.AppSettings["strConn"]);
 			System.Data.OleDb.OleDbCommand cmd;
 			System.Data.OleDb.OleDbDataReader dr;
 
 			string id = "";
 			string strHash = "";
-			string SQ;
+			string sql;
 			bool login = false;
 
 			if (Page.IsValid) {
@@ -73,8 +73,8 @@ using System;
 			    // Passwords stored in passord_temp is not hashed, allowing us to look up the user name
 			    // Update it with the hash.
 
-			    SQ="SELECT id FROM forum_user WHERE strForumPass = ? AND strName = ?";
-		        cmd = new System.Data.OleDb.OleDbCommand(SQ,objConn);
+			    sql="SELECT id FROM forum_user WHERE strForumPass = ? AND strName = ?";
+		        cmd = new System.Data.OleDb.OleDbCommand(sql,objConn);
 		        cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("strForumPass", passord_temp.Text));
 		        cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("strName", txtName.Text));
 		        objConn.Open();
@@ -88,8 +88,8 @@ using System;
 		        
 		        if (id!="") {
 		            // UPDATEN!!
-		                SQ = "UPDATE forum_user SET strHash = '"+strHash+"',strForumPass = '' WHERE id = "+id;
-				        cmd = new System.Data.OleDb.OleDbCommand(SQ,objConn);
+		                sql = "UPDATE forum_user SET strHash = '"+strHash+"',strForumPass = '' WHERE id = "+id;
+				        cmd = new System.Data.OleDb.OleDbCommand(sql,objConn);
 
 		                objConn.Open();
 		                cmd.ExecuteNonQuery();
@@ -104,8 +104,8 @@ using System;
 
 			// Slutjobba nu.
 			id = "";
-			SQ="SELECT id FROM forum_user WHERE strHash = ? AND strName = ?";
-		    cmd = new System.Data.OleDb.OleDbCommand(SQ,objConn);
+			sql="SELECT id FROM forum_user WHERE strHash = ? AND strName = ?";
+		    cmd = new System.Data.OleDb.OleDbCommand(sql,objConn);
 		    cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("strHash", strHash));
 		    cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("strName", txtName.Text));
 		    objConn.Open();
@@ -145,7 +145,7 @@ using System;
 		}
 
 		private void Button2_Click(object sender, System.EventArgs e) {
-			System.Data.OleDb.OleDbConnection objConn = new System.Data.OleDb.OleDbConnection(ConfigurationSettings.AppSettings["strConn"].ToString());
+			System.Data.OleDb.OleDbConnection objConn = new System.Data.OleDb.OleDbConnection(ConfigurationSettings.AppSettings["strConn"]);
 			string Smtp_Server = ConfigurationSettings.AppSettings["Smtp.Server"]+"";
 			System.Data.OleDb.OleDbCommand cmd;
 			System.Data.OleDb.OleDbDataReader dr;
@@ -164,27 +164,26 @@ using System;
 			id = "";
 			string nya_passord;
 			
-			string SQ = "SELECT id,strEmail,strName FROM forum_user WHERE strEmail = ?";
-		    cmd = new System.Data.OleDb.OleDbCommand(SQ,objConn);
+			string sql = "SELECT id,strEmail,strName FROM forum_user WHERE strEmail = ?";
+		    cmd = new System.Data.OleDb.OleDbCommand(sql,objConn);
 		    cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("strEmail", txtEmail.Text));
 		    objConn.Open();
 		    dr = cmd.ExecuteReader(); 
 		    if (dr.Read()) {
 		        id = dr.GetValue(0).ToString();
-		        string na = dr.GetString(2);
 		    }
 		    dr.Close();
 		    objConn.Close();
-			Trace.Write("send forgot pwd",SQ);
+			Trace.Write("send forgot pwd",sql);
 		    if (id!="") {
 				System.Web.Mail.MailMessage email = new System.Web.Mail.MailMessage();
 				byte[] randomBytes = new byte[8];
 				new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(randomBytes);
 				nya_passord = BitConverter.ToString(randomBytes).Replace("-", "").Substring(0,10);
 		        
-		        SQ = "UPDATE forum_user SET strHash = null,strForumPass = ? WHERE [id] = "+id;
-				Trace.Write("Found ID: updating",SQ);
-		        cmd = new System.Data.OleDb.OleDbCommand(SQ,objConn);
+		        sql = "UPDATE forum_user SET strHash = null,strForumPass = ? WHERE [id] = "+id;
+				Trace.Write("Found ID: updating",sql);
+		        cmd = new System.Data.OleDb.OleDbCommand(sql,objConn);
 		        cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("strForumPass", nya_passord));
 		        objConn.Open();
 				

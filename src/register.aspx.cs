@@ -102,15 +102,15 @@ namespace foruminaspnet
 				emailHide = "";
 			}
 
-			string strHash2 = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(password.Text,"MD5");
+			string strHash = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(password.Text,"MD5");
 
 			OleDbConnection objConn = new OleDbConnection(System.Configuration.ConfigurationSettings.AppSettings["strConn"]);
 
-			string msg;
-			msg = "INSERT INTO forum_user (strHash,strName,strRealName,strCountry,strCity,strEmail,strEmail_hide,hemsida,reg_datum,member_level,strLevel,viewed) VALUES(?,?,?,?,?,?,?,?,?,'1','1',0)";
+			string sql;
+			sql = "INSERT INTO forum_user (strHash,strName,strRealName,strCountry,strCity,strEmail,strEmail_hide,hemsida,reg_datum,member_level,strLevel,viewed) VALUES(?,?,?,?,?,?,?,?,?,'1','1',0)";
 			
-			OleDbCommand objCommand = new OleDbCommand(msg,objConn);
-			objCommand.Parameters.AddWithValue("@strHash", strHash2);
+			OleDbCommand objCommand = new OleDbCommand(sql,objConn);
+			objCommand.Parameters.AddWithValue("@strHash", strHash);
 			objCommand.Parameters.AddWithValue("@strName", CommonFunctions.fixa_insert(strName.Text));
 			objCommand.Parameters.AddWithValue("@strRealName", CommonFunctions.fixa_insert(strRealName.Text));
 			objCommand.Parameters.AddWithValue("@strCountry", CommonFunctions.fixa_insert(strCountry.Text));
@@ -125,10 +125,10 @@ namespace foruminaspnet
 
 			CommonFunctions.insertFooterMessage("New member registered: <b>" + CommonFunctions.fixa_insert(strName.Text) + "</b>");
 
-			msg = "SELECT id FROM forum_user WHERE strHash = ? AND strName = ?";
+			sql = "SELECT id FROM forum_user WHERE strHash = ? AND strName = ?";
 
-			objCommand = new OleDbCommand(msg,objConn);
-			objCommand.Parameters.AddWithValue("@strHash", strHash2);
+			objCommand = new OleDbCommand(sql,objConn);
+			objCommand.Parameters.AddWithValue("@strHash", strHash);
 			objCommand.Parameters.AddWithValue("@strName", strName.Text);
 			objConn.Open();
 			OleDbDataReader objReader = objCommand.ExecuteReader();
@@ -144,7 +144,7 @@ namespace foruminaspnet
 			{
 				System.Web.HttpCookie hash = new System.Web.HttpCookie("strHash"); 
 				System.Web.HttpCookie plan9id = new System.Web.HttpCookie("plan9id"); 
-				hash.Value = strHash2;
+				hash.Value = strHash;
 				hash.HttpOnly = true;
 				hash.Expires = System.DateTime.Now.AddDays(720);	
 				plan9id.Value = id;

@@ -91,8 +91,7 @@ namespace foruminaspnet
                         timeOfStart = DateTime.Parse(dr.GetString(3));
                         timeOfEnd = timeOfStart.AddHours(tim);
 
-                        TimeSpan ts = new TimeSpan();
-                        ts = timeOfEnd - DateTime.Now;
+                        TimeSpan ts = timeOfEnd - DateTime.Now;
                         if (ts.TotalMinutes < 0) { username = dr.GetValue(0).ToString(); showMsg = false; }
                     }
                     number++;

@@ -72,8 +72,7 @@ namespace foruminaspnet
                 XmlDocument doc = new XmlDocument();
                 StringBuilder xml = new StringBuilder(CF.GetHttpFile(CommonFunctions.RssUrl));
                 xml.Replace("\u0016", "");
-                string docc = xml.ToString();
-                doc.LoadXml(docc);
+                doc.LoadXml(xml.ToString());
 
                 // B.Radera alla articles 
                 sql = "DELETE FROM rss";
@@ -111,8 +110,8 @@ namespace foruminaspnet
                         //content
                         description = item.SelectSingleNode("description").InnerText;
                         //Datum
-                        DateTime pubDateString = DateTime.Parse(item.SelectSingleNode("pubDate").InnerText.Substring(0, 25));
-                        pubDate = pubDateString.ToString("yyyy-MM-dd HH:mm:ss");
+                        DateTime pubDateTime = DateTime.Parse(item.SelectSingleNode("pubDate").InnerText.Substring(0, 25));
+                        pubDate = pubDateTime.ToString("yyyy-MM-dd HH:mm:ss");
 
                         sql = "INSERT INTO rss (title,link,description,pubDate) VALUES(?,?,?,?)";
                         cmd = new OleDbCommand(sql, objConn);
