@@ -13,7 +13,7 @@ namespace ForumTests;
 public class AccountTests(Site site)
 {
     [Fact]
-    public void J1_StartServesTheFrameset()
+    public void StartServesTheFrameset()
     {
         var guest = new Browser(site);
         Assert.Contains("<frameset", guest.Get(""));
@@ -21,7 +21,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J2_FramesetPutsTheLeftPageAtFrameTwoAndRecordsActivity()
+    public void FramesetPutsTheLeftPageAtFrameTwoAndRecordsActivity()
     {
         var frames = Regex.Matches(new Browser(site).Get("default.aspx"), "<frame name=\"(\\w+)\" src=\"([^\"]*)\"").Select(m => m.Groups[1].Value + "=" + m.Groups[2].Value).ToArray();
         Assert.Equal(new[] { "header=Header.aspx", "worker=worker.aspx", "left=Welcome.aspx", "message=about:blank" }, frames);
@@ -33,7 +33,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J3_HeaderShowsTheLinksOfGuestMemberAndAdmin()
+    public void HeaderShowsTheLinksOfGuestMemberAndAdmin()
     {
         Assert.Contains("Log in</a> | <a href='register.aspx' target='message'>Register", new Browser(site).Get("Header.aspx"));
         string member = site.Member("j3member").Get("Header.aspx");
@@ -43,7 +43,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J4_WelcomeLinksThreadsLoginAndRegister()
+    public void WelcomeLinksThreadsLoginAndRegister()
     {
         string page = new Browser(site).Get("Welcome.aspx");
         Assert.Contains("href=\"Thread.aspx\"", page);
@@ -52,7 +52,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J5_RegisterStoresTheMemberAndLogsHimIn()
+    public void RegisterStoresTheMemberAndLogsHimIn()
     {
         var b = site.Member("j5member");
         Assert.Equal("/default.aspx", b.Location);
@@ -63,7 +63,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J5_RegisterRefusals()
+    public void RegisterRefusals()
     {
         site.Member("j5taken");
         string Try(string name, string pw, string pw2, string email, bool agree = true) =>
@@ -78,7 +78,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J6_LoginSetsTheCookiesAndRefusesWrongPasswords()
+    public void LoginSetsTheCookiesAndRefusesWrongPasswords()
     {
         site.Member("j6member");
         var b = new Browser(site);
@@ -95,7 +95,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J6_AMemberNamedWithAnApostropheRegistersAndLogsIn()
+    public void AMemberNamedWithAnApostropheRegistersAndLogsIn()
     {
         var b = new Browser(site);
         b.Submit("register.aspx", F("strName", "O'Brien", "password", "secret1", "password2", "secret1", "strEmail", "obrien@example.com", "villkor", "on"), "btnSubmit");
@@ -107,7 +107,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J7_ForgottenPasswordIsMailedAndReplacedAtLogin()
+    public void ForgottenPasswordIsMailedAndReplacedAtLogin()
     {
         site.Member("j7member");
         var b = new Browser(site);
@@ -129,7 +129,7 @@ public class AccountTests(Site site)
     }
 
     [Fact]
-    public void J8_LogoutClearsTheCookies()
+    public void LogoutClearsTheCookies()
     {
         var b = site.Member("j8member");
         b.Get("logout.aspx");

@@ -9,7 +9,7 @@ namespace ForumTests;
 public class ChatTests(Site site)
 {
     [Fact]
-    public void J22_ChatLinesReachTheOtherMemberAndSettingsAreKept()
+    public void ChatLinesReachTheOtherMemberAndSettingsAreKept()
     {
         var sender = site.Member("j22sender");
         var reader = site.Member("j22reader");
@@ -24,7 +24,7 @@ public class ChatTests(Site site)
     }
 
     [Fact]
-    public void J22_ChatShowsOnlyTheLastHoursAndMeLinesWithoutColon()
+    public void ChatShowsOnlyTheLastHoursAndMeLinesWithoutColon()
     {
         var b = site.Member("j22hours");
         site.Sql($"INSERT INTO chat VALUES ('{DateTime.Now.AddHours(-3):yyyy-MM-dd HH:mm:ss}', 'j22old', 'three hours ago')");
@@ -38,7 +38,7 @@ public class ChatTests(Site site)
     }
 
     [Fact]
-    public void J23_PrivateMessageIsSentToTheChosenMember()
+    public void PrivateMessageIsSentToTheChosenMember()
     {
         var sender = site.Member("j23sender");
         site.Member("j23receiver");
@@ -51,7 +51,7 @@ public class ChatTests(Site site)
     }
 
     [Fact]
-    public void J24_HeaderAlertOpensTheMessageBesideAReplyForm()
+    public void HeaderAlertOpensTheMessageBesideAReplyForm()
     {
         var sender = site.Member("j24sender");
         var receiver = site.Member("j24receiver");
@@ -78,7 +78,7 @@ public class ChatTests(Site site)
     }
 
     [Fact]
-    public void J24_MessagesAreReadDeletedAndCleanedOnlyByTheirMembers()
+    public void MessagesAreReadDeletedAndCleanedOnlyByTheirMembers()
     {
         var owner = site.Member("j24owner");
         var stranger = site.Member("j24stranger");

@@ -14,7 +14,7 @@ public class ForumTests(Site site)
     string Post(string id) => site.Sql($"SELECT protected, intLevel, hasChild, strSubject, parentId FROM forum WHERE id = {id}");
 
     [Fact]
-    public void J9_ThreadListShowsTheNewestPostsAndItsLinks()
+    public void ThreadListShowsTheNewestPostsAndItsLinks()
     {
         var b = site.Member("j9member");
         string id = b.NewThread("J9 thread", "text");
@@ -25,7 +25,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J9_EachViewModeListsAsItSays()
+    public void EachViewModeListsAsItSays()
     {
         var b = site.Member("j9views");
         string first = b.NewThread("J9 first", "text");
@@ -43,7 +43,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J9_ThreadReadsAsVisitedUntilANewReplyOrEdit()
+    public void ThreadReadsAsVisitedUntilANewReplyOrEdit()
     {
         var owner = site.Member("j9owner");
         var reader = site.Member("j9reader");
@@ -65,7 +65,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J9_ReadingAPostLeavesAPostWhoseIdEndsItsIdUnread()
+    public void ReadingAPostLeavesAPostWhoseIdEndsItsIdUnread()
     {
         var b = site.Member("j9suffix");
         string id = b.NewThread("J9 short id", "text");
@@ -79,7 +79,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J10_ReadShowsThePostCountsTheViewAndSendsGuestsToLogin()
+    public void ReadShowsThePostCountsTheViewAndSendsGuestsToLogin()
     {
         var b = site.Member("j10member");
         string id = b.NewThread("J10 subject", "some [b]bold[/b] and :-) [hr]");
@@ -101,7 +101,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J10_LockedPostsAreHiddenFromMembersBelowTheirLevel()
+    public void LockedPostsAreHiddenFromMembersBelowTheirLevel()
     {
         var admin = site.Member("j10admin", admin: true);
         var member = site.Member("j10plain");
@@ -119,7 +119,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J10_OnlyTheOwnerEditsAndDeletesWhileThereIsNoReply()
+    public void OnlyTheOwnerEditsAndDeletesWhileThereIsNoReply()
     {
         var owner = site.Member("j10owner");
         var other = site.Member("j10other");
@@ -135,7 +135,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J11_NewThreadIsStoredAndReloadsTheList()
+    public void NewThreadIsStoredAndReloadsTheList()
     {
         var b = site.Member("j11member");
         string id = b.NewThread("J11 subject", "J11 text");
@@ -151,7 +151,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J12_ReplyAndQuoteTakeTheParentsProtectionAndLevel()
+    public void ReplyAndQuoteTakeTheParentsProtectionAndLevel()
     {
         var admin = site.Member("j12admin", admin: true);
         string id = admin.NewThread("J12 thread", "original", protect: "half");
@@ -166,7 +166,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J13_EditPrefillsAndStoresThePost()
+    public void EditPrefillsAndStoresThePost()
     {
         var b = site.Member("j13member");
         string id = b.NewThread("J13 subject", "before");
@@ -182,7 +182,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J13_EditKeepsTheProtectionAndTypedTextAsTyped()
+    public void EditKeepsTheProtectionAndTypedTextAsTyped()
     {
         var admin = site.Member("j13admin", admin: true);
         string id = admin.NewThread("J13 half", "text", protect: "half");
@@ -193,7 +193,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J14_DeleteRemovesOnlyTheOwnersPost()
+    public void DeleteRemovesOnlyTheOwnersPost()
     {
         var owner = site.Member("j14owner");
         string id = owner.NewThread("J14 subject", "text");
@@ -205,7 +205,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J15_InsertAddsAnImageTag()
+    public void InsertAddsAnImageTag()
     {
         var b = site.Member("j15member");
         Assert.Contains("text[img]http://127.0.0.1/a.png[/img]</textarea>", b.Submit("newMessage.aspx", F("strMessage", "text", "ddl", "[img]", "url_img", "http://127.0.0.1/a.png"), "Button3"));
@@ -229,7 +229,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J16_PollVotesOnceThenShowsResultsAndEndedPollsShowVoters()
+    public void PollVotesOnceThenShowsResultsAndEndedPollsShowVoters()
     {
         var b = site.Member("j16owner");
         var voter = site.Member("j16voter");
@@ -253,7 +253,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J17_AdminThreadActionsChangeTheThread()
+    public void AdminThreadActionsChangeTheThread()
     {
         var admin = site.Member("j17admin", admin: true);
         var member = site.Member("j17member");
@@ -271,7 +271,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J18_SearchNeedsEveryWordHighlightsAndSaysNoHits()
+    public void SearchNeedsEveryWordHighlightsAndSaysNoHits()
     {
         var b = site.Member("j18member");
         b.NewThread("J18 one", "alpha beta gamma");
@@ -288,7 +288,7 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J19_RedirectorOpensThePageAfterTheDelay()
+    public void RedirectorOpensThePageAfterTheDelay()
     {
         string page = new Browser(site).Get("redirector.aspx?id=7&sec=2&page=message&searchQuery=a+b&name=x&msg=Searching...");
         Assert.Contains("content=\"2;URL=message.aspx?id=7&amp;searchQuery=a+b&amp;name=x\"", page);
@@ -296,13 +296,13 @@ public class ForumTests(Site site)
     }
 
     [Fact]
-    public void J20_SmileysAreListedWithTheirPictures()
+    public void SmileysAreListedWithTheirPictures()
     {
         Assert.Contains(":-) <img src=\"images/smiley1.gif\">", site.Member("j20member").Get("inc_Smileys.aspx"));
     }
 
     [Fact]
-    public void J21_SettingsSetTheViewAndShowAdminsTheirPanel()
+    public void SettingsSetTheViewAndShowAdminsTheirPanel()
     {
         var b = site.Member("j21member");
         string page = b.Get("Misc.aspx?action=thread");

@@ -11,7 +11,7 @@ namespace ForumTests;
 public class MemberTests(Site site)
 {
     [Fact]
-    public void J25_ProfileShowsTheMemberAndMasksAHiddenEmail()
+    public void ProfileShowsTheMemberAndMasksAHiddenEmail()
     {
         var viewer = site.Member("j25viewer");
         site.Member("j25shown");
@@ -35,7 +35,7 @@ public class MemberTests(Site site)
     }
 
     [Fact]
-    public void J26_AdminEditsAMemberAndDeletesHisPicture()
+    public void AdminEditsAMemberAndDeletesHisPicture()
     {
         var member = site.Member("j26member");
         string id = site.Id("j26member");
@@ -56,7 +56,7 @@ public class MemberTests(Site site)
     }
 
     [Fact]
-    public void J27_AdminPageCountsAndCleansOldRows()
+    public void AdminPageCountsAndCleansOldRows()
     {
         var admin = site.Member("j27admin", admin: true);
         string page = admin.Get("Admin.aspx");
@@ -74,7 +74,7 @@ public class MemberTests(Site site)
     }
 
     [Fact]
-    public void J28_VisitorsListsRecentMembersWithTheirComments()
+    public void VisitorsListsRecentMembersWithTheirComments()
     {
         site.Member("j28recent").Get("default.aspx");
         site.Member("j28away");
@@ -90,7 +90,7 @@ public class MemberTests(Site site)
     }
 
     [Fact]
-    public void J29_RssTaskStoresTheFeedOnlyWhenEnabled()
+    public void RssTaskStoresTheFeedOnlyWhenEnabled()
     {
         string feed = Path.Combine(site.Dir, "feed.xml");
         File.WriteAllText(feed, "<?xml version=\"1.0\"?><rss><channel>"
@@ -126,7 +126,7 @@ public class MemberTests(Site site)
     }
 
     [Fact]
-    public void J30_FooterShowsTheMessageOnTheThreadListAndWelcomePage()
+    public void FooterShowsTheMessageOnTheThreadListAndWelcomePage()
     {
         var member = site.Member("j30member");
         site.Sql("UPDATE misc SET value = 'j30 footer', change_date = '2026-01-02 03:04:05' WHERE param = 'footer_message'");
